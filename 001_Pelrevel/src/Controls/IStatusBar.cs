@@ -1,0 +1,10 @@
+namespace Pelrevel.Controls
+{
+    /// <summary>
+    /// Returns the platform status bar height.
+    /// </summary>
+    public interface IStatusBar
+    {
+        int GetHeight();
+    }
+}

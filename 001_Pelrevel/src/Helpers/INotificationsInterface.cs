@@ -1,0 +1,10 @@
+namespace Pelrevel.Helpers
+{
+    /// <summary>
+    /// Reports whether the device has registered for push notifications.
+    /// </summary>
+    public interface INotificationsInterface
+    {
+        bool registeredForNotifications();
+    }
+}

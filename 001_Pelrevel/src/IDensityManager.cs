@@ -1,0 +1,10 @@
+namespace Pelrevel
+{
+    /// <summary>
+    /// A platform service that reports the screen density name.
+    /// </summary>
+    public interface IDensityManager
+    {
+        string GetDensity();
+    }
+}

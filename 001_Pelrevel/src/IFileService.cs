@@ -1,0 +1,10 @@
+namespace Pelrevel
+{
+    /// <summary>
+    /// A platform check for whether a file exists at the given path.
+    /// </summary>
+    public interface IFileService
+    {
+        bool FileExists(string filePath);
+    }
+}

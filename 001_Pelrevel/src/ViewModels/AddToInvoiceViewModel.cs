@@ -1,0 +1,20 @@
+using pelrevel.mobile.BusinessLayer;
+using pelrevel.mobile.BusinessLayer.Enums;
+using Pelrevel.Models;
+using System;
+
+namespace Pelrevel.ViewModels
+{
+    /// <summary>
+    /// Adds no behaviour of its own. It passes the selection callback through to
+    /// RadioCheckOptionViewModel.
+    /// </summary>
+    public class AddToInvoiceViewModel : RadioCheckOptionViewModel
+    {
+        public AddToInvoiceViewModel
+            (Action<RadioCheckOptionViewModel> methodName)
+            : base(methodName)
+        {
+        }
+    }
+}

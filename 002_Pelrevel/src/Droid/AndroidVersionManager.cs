@@ -1,0 +1,31 @@
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+
+namespace Pelrevel.Droid
+{
+    public class AndroidVersionManager : VersionManager
+    {
+        public AndroidVersionManager()
+        {
+        }
+
+        public string GetVersion()
+        {
+            Context context = Application.Context;
+            PackageInfo packageInfo = context.PackageManager.GetPackageInfo(context.PackageName, 0);
+            return packageInfo.VersionName + " (" + packageInfo.LongVersionCode.ToString() + ")";
+        }
+
+        public string GetVersionName()
+        {
+            Context context = Application.Context;
+            PackageInfo packageInfo = context.PackageManager.GetPackageInfo(context.PackageName, 0);
+            return packageInfo.VersionName;
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System.Text;
+using Android.Content;
+using Android.Webkit;
+using pelrevel.mobile.BusinessLayer;
+using Pelrevel.Controls;
+using Pelrevel.Droid.Renderers;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using ViewRenderer = Xamarin.Forms.Platform.Android.ViewRenderer<Pelrevel.Controls.HybridWebView, Android.Webkit.WebView>;
+
+namespace Pelrevel.Droid.Renderers
+{
+    /// <summary>
+    /// Hosts a payment gateway page; how content loads depends on the configured gateway type.
+    /// </summary>
+    public class HybridWebViewRenderer : ViewRenderer
+    {
+        Context _context;
+
+        public HybridWebViewRenderer(Context context) : base(context)
+        {
+            _context = context;
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<HybridWebView> e)
+        {
+            base.OnElementChanged(e);
+
+            // The WebView is created once; later element changes reuse the existing control.
+            if (Control == null)
+            {
+                WebView webView = new WebView(_context);
+                webView.Settings.JavaScriptEnabled = true;
+                webView.Settings.DomStorageEnabled = true;
+                // The client receives this renderer; the two public methods below forward to the
+                // element.
+                webView.SetWebViewClient(new CustomWebViewClient(this));
+                webView.SetWebChromeClient(new FormsWebChromeClient());
+
+                SetNativeControl(webView);
+            }
+        }
+
+        protected override void OnElementPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+
+            // Config is fetched on every property change; names compare case-sensitively, and any
+            // other gateway type loads nothing.
+            if (BusinessManager.GetConfig(true).GatewayPaymentType.Equals("cybersource"))
+            {
+                // For cybersource, setting DataToPost posts it UTF-8 encoded to Element.Uri;
+                // changing Uri alone does not navigate.
+                if (e.PropertyName.Equals("DataToPost"))
+                {
+                    byte[] postData = Encoding.UTF8.GetBytes(Element.DataToPost);
+                    Control.PostUrl(Element.Uri, postData);
+                }
+            }
+            else if (BusinessManager.GetConfig(true).GatewayPaymentType.Equals("mastercard"))
+            {
+                if (e.PropertyName.Equals("Uri"))
+                {
+                    // For mastercard, Uri holds HTML markup itself, loaded with an empty base URL
+                    // rather than navigated to.
+                    Control.LoadDataWithBaseURL("", Element.Uri, "text/html", "UTF-8", "");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Does nothing when the renderer has no element.
+        /// </summary>
+        public void WebViewNavigating(string url)
+        {
+            HybridWebView element = Element;
+            element?.HybridWebViewNavigating(url);
+        }
+
+        public void ShouldOverrideUrlLoading()
+        {
+            HybridWebView element = Element;
+            element?.ShouldOverrideUrlLoading();
+        }
+    }
+}
