@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net;
 using pelrevel.mobile;
 using pelrevel.mobile.BusinessLayer;
-using pelrevel.mobile.BusinessLayer.Helper;
 using pelrevel.mobile.Web;
 using Pelrevel.BusinessLayer;
 using Pelrevel.Helpers;
@@ -44,6 +43,17 @@ namespace Pelrevel
         /// </summary>
         public static bool WalkthroughEnabled = "On".Equals(CoreSettings.Current.FuncSwitchWalkthroughOnOff);
         public static bool IsAccountPrepaid = false;
+
+        /// <summary>
+        /// Font sizes for views built in code, equal to the matching *Size resources in App.xaml.
+        /// ExtraSmall and Small have no resource of their own: Small equals MidMediumSize.
+        /// </summary>
+        public static double ExtraLittleFontSize = 10;
+        public static double ExtraSmallFontSize = 11;
+        public static double LittleFontSize = 12;
+        public static double SmallFontSize = 14;
+        public static double MediumFontSize = 16;
+        public static double LargeFontSize = 18;
 
         private PelrevelTabbedPage pelrevelTabbedPage;
         private static PromtUpdatePage promptUpdatePage;

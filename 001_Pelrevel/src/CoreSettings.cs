@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using pelrevel.mobile.SelfServiceApp.DataLayer;
 
 namespace Pelrevel
 {
@@ -43,7 +42,7 @@ namespace Pelrevel
             get
             {
                 // Differs from SelfServiceUrl only by the explicit port.
-                return "https://selfcare.example:8443";
+                return System.Environment.GetEnvironmentVariable("PELREVEL_BASE_SERVER_URL") ?? "https://selfcare.example:8443";
             }
         }
 
@@ -51,7 +50,7 @@ namespace Pelrevel
         {
             get
             {
-                return "https://selfcare.example";
+                return System.Environment.GetEnvironmentVariable("PELREVEL_SELF_SERVICE_URL") ?? "https://selfcare.example";
             }
         }
 
@@ -59,7 +58,7 @@ namespace Pelrevel
         {
             get
             {
-                return "https://selfcare.example/my-account#standalone-registration";
+                return System.Environment.GetEnvironmentVariable("PELREVEL_SIGN_UP_URL") ?? "https://selfcare.example/my-account#standalone-registration";
             }
         }
 
@@ -67,7 +66,7 @@ namespace Pelrevel
         {
             get
             {
-                return "https://selfcare.example/my-account?emailaddress=#forgotten-password";
+                return System.Environment.GetEnvironmentVariable("PELREVEL_FORGOTTEN_PASSWORD_URL") ?? "https://selfcare.example/my-account?emailaddress=#forgotten-password";
             }
         }
 
@@ -75,7 +74,7 @@ namespace Pelrevel
         {
             get
             {
-                 return "https://selfcare.example:15943/auth/realms/CERPROD_SELF/protocol/openid-connect";
+                 return System.Environment.GetEnvironmentVariable("PELREVEL_KEYCLOAK_BASE_URL") ?? "https://selfcare.example:15943/auth/realms/CERPROD_SELF/protocol/openid-connect";
             }
         }
 

@@ -1,4 +1,4 @@
-using pelrevel.mobile.BusinessLayer.Helper;
+using static pelrevel.mobile.BusinessLayer.Helper;
 using Pelrevel.Views;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using System.Text;
-using Pelrevel.Resx;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -53,12 +53,12 @@ namespace Pelrevel.Controls
                             }
                             else
                             {
-                                DependencyService.Get<IDisplayMessage>().ShowToastMessage(ResX.AppResources.Passworddonotmatch, Message.MessageType.Info);
+                                DependencyService.Get<IDisplayMessage>().ShowToastMessage(ResX.AppResources.Passworddonotmatch, pelrevel.mobile.Message.MessageType.Info);
                             }
                         }
                         else
                         {
-                            DependencyService.Get<IDisplayMessage>().ShowToastMessage(ResX.AppResources.Passworddonotmatch, Message.MessageType.Info);
+                            DependencyService.Get<IDisplayMessage>().ShowToastMessage(ResX.AppResources.Passworddonotmatch, pelrevel.mobile.Message.MessageType.Info);
                         }
                     }
                     else
@@ -69,7 +69,7 @@ namespace Pelrevel.Controls
                         }
                         else
                         {
-                            DependencyService.Get<IDisplayMessage>().ShowToastMessage(ResX.AppResources.PleaseFillValidPassword, Message.MessageType.Info);
+                            DependencyService.Get<IDisplayMessage>().ShowToastMessage(ResX.AppResources.PleaseFillValidPassword, pelrevel.mobile.Message.MessageType.Info);
                             return;
                         }
                     }

@@ -8,6 +8,38 @@ namespace Pelrevel.Controls
     {
         public bool Horizontal { get; set; }
 
+        public static readonly BindableProperty StartColorProperty = BindableProperty.Create(nameof(StartColor), typeof(Color), typeof(ShadowGradientView), Color.Gray, propertyChanged: Redraw);
+        public static readonly BindableProperty EndColorProperty = BindableProperty.Create(nameof(EndColor), typeof(Color), typeof(ShadowGradientView), Color.Black, propertyChanged: Redraw);
+
+        private readonly SKCanvasView _canvasView;
+
+        public Color StartColor
+        {
+            get { return (Color)GetValue(StartColorProperty); }
+            set { SetValue(StartColorProperty, value); }
+        }
+        public Color EndColor
+        {
+            get { return (Color)GetValue(EndColorProperty); }
+            set { SetValue(EndColorProperty, value); }
+        }
+
+        /// <summary>
+        /// Unlike GradientView, the shadow is always painted, whatever the GradientFillYN setting:
+        /// the canvas is the whole content.
+        /// </summary>
+        public ShadowGradientView()
+        {
+            _canvasView = new SKCanvasView();
+            _canvasView.PaintSurface += OnCanvasViewPaintSurface;
+            Content = _canvasView;
+        }
+
+        private static void Redraw(BindableObject bindable, object oldValue, object newValue)
+        {
+            ((ShadowGradientView)bindable)._canvasView.InvalidateSurface();
+        }
+
         private void OnCanvasViewPaintSurface(object sender, SKPaintSurfaceEventArgs args)
         {
             SKImageInfo info = args.Info;

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pelrevel.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SpendControlPopupView : ContentView
     {
         #region Bindables and Bindable Properties

@@ -8,10 +8,15 @@ namespace Pelrevel.Controls
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SpendControlPopupView : ContentView
     {
+        SpendControlPopupView spendControlPopupView;
+
         public SpendControlPopupView()
         {
             InitializeComponent();
-            SpendControlPopupViewContainer.BindingContext = BindingContext;
+
+            // The view is the binding context of its content, so every XAML binding resolves
+            // against this class's members, while the page binds this view's own properties.
+            SpendControlPopupViewContainer.BindingContext = spendControlPopupView = this;
         }
 
         #region Propreties  

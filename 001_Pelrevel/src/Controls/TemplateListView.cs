@@ -15,7 +15,7 @@ namespace Pelrevel.Controls
             BindableProperty.Create(
                 "ItemClickCommand",
                 typeof(ICommand),
-                typeof(BetterListView),
+                typeof(TemplateListView),
                 default(ICommand));
 
         public ICommand ItemClickCommand

@@ -9,6 +9,9 @@ namespace Pelrevel.Effects
         /// set last.
         /// </summary>
         private static bool _isGradientEnabled;
+        private static Color BackgroundColor;
+        private static Color GradientStartBackgroundColor;
+        private static Color GradientEndBackgroundColor;
 
         public static void SetBackgroundColor(Color color)
         {

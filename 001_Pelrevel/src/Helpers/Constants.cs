@@ -110,7 +110,10 @@ namespace Pelrevel.Helpers
 
         public static string LoyaltyPointsTotal = "LoyaltyPointsTotal";
 
-        public static string Money = "MONEY";
+        public const string Money = "MONEY";
+        public const string Time = "TIME";
+        public const string DataVolume = "DATAVOLUME";
+        public const string Quantity = "QUANTITY";
         /// <summary>
         /// The trailing colon is part of the URL scheme prefix.
         /// </summary>

@@ -2599,5 +2599,83 @@ namespace Pelrevel.ResX {
                 return ResourceManager.GetString("YourDetails", resourceCulture);
             }
         }
+        
+        public static string NotifBillHeader {
+            get {
+                return ResourceManager.GetString("NotifBillHeader", resourceCulture);
+            }
+        }
+        
+        public static string NotifBillHeaderDescription {
+            get {
+                return ResourceManager.GetString("NotifBillHeaderDescription", resourceCulture);
+            }
+        }
+        
+        public static string NotifBillReady {
+            get {
+                return ResourceManager.GetString("NotifBillReady", resourceCulture);
+            }
+        }
+        
+        public static string NotifBillOverdue {
+            get {
+                return ResourceManager.GetString("NotifBillOverdue", resourceCulture);
+            }
+        }
+        
+        public static string NotifBillNearOverdue {
+            get {
+                return ResourceManager.GetString("NotifBillNearOverdue", resourceCulture);
+            }
+        }
+        
+        public static string NotifContractHeader {
+            get {
+                return ResourceManager.GetString("NotifContractHeader", resourceCulture);
+            }
+        }
+        
+        public static string NotifContractHeaderDescription {
+            get {
+                return ResourceManager.GetString("NotifContractHeaderDescription", resourceCulture);
+            }
+        }
+        
+        public static string NotifContractEnded {
+            get {
+                return ResourceManager.GetString("NotifContractEnded", resourceCulture);
+            }
+        }
+        
+        public static string NotifContractNearended {
+            get {
+                return ResourceManager.GetString("NotifContractNearended", resourceCulture);
+            }
+        }
+        
+        public static string NotifOrdersHeader {
+            get {
+                return ResourceManager.GetString("NotifOrdersHeader", resourceCulture);
+            }
+        }
+        
+        public static string NotifOredersHeaderDescription {
+            get {
+                return ResourceManager.GetString("NotifOredersHeaderDescription", resourceCulture);
+            }
+        }
+        
+        public static string NotifNewOrder {
+            get {
+                return ResourceManager.GetString("NotifNewOrder", resourceCulture);
+            }
+        }
+        
+        public static string NotifOrderUpdates {
+            get {
+                return ResourceManager.GetString("NotifOrderUpdates", resourceCulture);
+            }
+        }
     }
 }

@@ -5,7 +5,7 @@ using Xamarin.Forms.Internals;
 
 namespace SqliteAsync
 {
-    [Preserve(AllMembers = true)]
+    [Xamarin.Forms.Internals.Preserve(AllMembers = true)]
     public abstract class SqLiteBase : ISqLite
     {       
         protected static string generatePragmaKey()
@@ -46,7 +46,7 @@ namespace SqliteAsync
             var sqliteFilename = GetDatabasePath();
             var pragmaKey = getPragmaKey();
 
-            var conn = new SQLiteConnection(sqliteFilename, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, storeDateTimeAsTicks: true, pragmaKey);
+            var conn = new SQLiteConnection(new SQLiteConnectionString(sqliteFilename, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, storeDateTimeAsTicks: true, key: pragmaKey));
 
             // Reads the schema so that a file that cannot be opened with this key throws here, not
             // on a later query.

@@ -1,6 +1,5 @@
 using pelrevel.mobile.BusinessLayer;
 using pelrevel.mobile.BusinessLayer.Model;
-using Pelrevel.RequestModels;
 using Pelrevel.ResX;
 using System;
 using System.Collections.Generic;
@@ -11,8 +10,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using pelrevel.mobile;
-using pelrevel.mobile.BusinessLayer.Communication;
-using pelrevel.mobile.BusinessLayer.Enums;
 
 namespace Pelrevel.ViewModels
 {

@@ -1,5 +1,4 @@
 using pelrevel.mobile.BusinessLayer;
-using pelrevel.mobile.BusinessLayer.Enums;
 using Pelrevel.Models;
 using System;
 

@@ -5,18 +5,14 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Pelrevel.Extensions;
 using Pelrevel.ResX;
-using Pelrevel.ServiceLayer.Entities;
 using pelrevel.mobile.BusinessLayer;
 using Pelrevel.BusinessLayer;
 using Pelrevel.BusinessLayer.Model;
-using Pelrevel.Framework;
 using Pelrevel.Helpers;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using pelrevel.mobile.Helpers;
 
 namespace Pelrevel.ViewModels
 {

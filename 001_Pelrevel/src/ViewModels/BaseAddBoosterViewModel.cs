@@ -740,12 +740,12 @@ namespace Pelrevel.ViewModels
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.InsufficientCredit + exceptionInfo, Message.MessageType.Error);
+                        DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.InsufficientCredit + exceptionInfo, pelrevel.mobile.Message.MessageType.Error);
                     });
                 }
                 else
                 {
-                    MessagingCenter.Send(this, topup ? "TopUp Unsuccessful" : "Boost Unsuccessful",
+                    SendUnsuccessful(topup ? "TopUp Unsuccessful" : "Boost Unsuccessful",
                         AppResources.ApiFailure + exceptionInfo);
                 }
 
@@ -774,7 +774,7 @@ namespace Pelrevel.ViewModels
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.InsufficientCredit, Message.MessageType.Error);
+                        DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.InsufficientCredit, pelrevel.mobile.Message.MessageType.Error);
                     });
                     return;
 
@@ -783,7 +783,7 @@ namespace Pelrevel.ViewModels
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        DependencyService.Get<IDisplayMessage>().ShowToastMessage(topup ? AppResources.TopUpUnsuccessful : AppResources.BoostUnsuccessful, Message.MessageType.Error);
+                        DependencyService.Get<IDisplayMessage>().ShowToastMessage(topup ? AppResources.TopUpUnsuccessful : AppResources.BoostUnsuccessful, pelrevel.mobile.Message.MessageType.Error);
                     });
                     return;
                 }
@@ -796,11 +796,11 @@ namespace Pelrevel.ViewModels
             {
                 if (IsSupportGifting)
                 {
-                    DependencyService.Get<IDisplayMessage>().ShowToastMessage(_gifteeService.Prepaid? AppResources.TopUpAdded:AppResources.GiftingSuccessMsg, Message.MessageType.Success);
+                    DependencyService.Get<IDisplayMessage>().ShowToastMessage(_gifteeService.Prepaid? AppResources.TopUpAdded:AppResources.GiftingSuccessMsg, pelrevel.mobile.Message.MessageType.Success);
                 }
                 else
                 {
-                    DependencyService.Get<IDisplayMessage>().ShowToastMessage(_service.Prepaid ? AppResources.TopUpAdded : AppResources.BoostAdded, Message.MessageType.Success);
+                    DependencyService.Get<IDisplayMessage>().ShowToastMessage(_service.Prepaid ? AppResources.TopUpAdded : AppResources.BoostAdded, pelrevel.mobile.Message.MessageType.Success);
                 }
             });
             // The last refresh attempt for both the service list and the single service is reset
@@ -858,7 +858,7 @@ namespace Pelrevel.ViewModels
                     SetupUpfrontPayments(booster);
                     if (IsOffline)
                     {
-                        DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.OfflinePaymentPage, Message.MessageType.Error);
+                        DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.OfflinePaymentPage, pelrevel.mobile.Message.MessageType.Error);
                     }
 
                     // if no internet connection, hide card payment option
@@ -996,7 +996,7 @@ namespace Pelrevel.ViewModels
                 {
                     if (IsOffline)
                     {
-                        DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.OfflinePaymentPage, Message.MessageType.Error);
+                        DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.OfflinePaymentPage, pelrevel.mobile.Message.MessageType.Error);
                     }
 
                     // if no internet connection, hide card payment option
@@ -1047,7 +1047,7 @@ namespace Pelrevel.ViewModels
 
             if (IsOffline)
             {
-                DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.OfflinePaymentPage, Message.MessageType.Error);
+                DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.OfflinePaymentPage, pelrevel.mobile.Message.MessageType.Error);
             }
 
             // if no internet connection, hide card payment option
@@ -1082,13 +1082,13 @@ namespace Pelrevel.ViewModels
 
                 if (statusCode == 0)
                 {
-                    DependencyService.Get<IDisplayMessage>().ShowToastMessage(IsSupportGifting? AppResources.GiftingSuccessMsg:AppResources.TopUpAdded, Message.MessageType.Success);
+                    DependencyService.Get<IDisplayMessage>().ShowToastMessage(IsSupportGifting? AppResources.GiftingSuccessMsg:AppResources.TopUpAdded, pelrevel.mobile.Message.MessageType.Success);
                 }
                 else
                 {
                     // The order id is added to the failure message, so the payment can be traced
                     // against the gateway.
-                    MessagingCenter.Send(this, "TopUp Unsuccessful", AppResources.TopUpUnsuccessful + Environment.NewLine + hostedPaymentDetails.OrderId);
+                    SendUnsuccessful("TopUp Unsuccessful", AppResources.TopUpUnsuccessful + Environment.NewLine + hostedPaymentDetails.OrderId);
                 }
             }
             catch (Exception ex)
@@ -1110,8 +1110,18 @@ namespace Pelrevel.ViewModels
                 }
 
                 IsBusy = false;
-                MessagingCenter.Send(this, "TopUp Unsuccessful", AppResources.ApiFailure + exceptionInfo + System.Environment.NewLine + hostedPaymentDetails?.OrderId);
+                SendUnsuccessful("TopUp Unsuccessful", AppResources.ApiFailure + exceptionInfo + System.Environment.NewLine + hostedPaymentDetails?.OrderId);
             }
+        }
+
+        /// <summary>
+        /// Tells the page that the purchase failed. MessagingCenter matches subscribers on the
+        /// sender type, so a derived view model whose page subscribes with its own type overrides
+        /// this.
+        /// </summary>
+        protected virtual void SendUnsuccessful(string message, string text)
+        {
+            MessagingCenter.Send(this, message, text);
         }
 
         #endregion

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using Pelrevel.BusinessLayer.Model;
 using Pelrevel.Models;
-using Pelrevel.PayDaySoftware;
 using Pelrevel.ResX;
 using Pelrevel.Views;
 using pelrevel.mobile.BusinessLayer;
@@ -9,7 +8,6 @@ using Pelrevel.Services;
 using SelfServicePCL;
 using Pelrevel.Helpers;
 using System.Net.Http;
-using pelrevel.mobile.BusinessLayer.Helper;
 using Xamarin.Essentials;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;

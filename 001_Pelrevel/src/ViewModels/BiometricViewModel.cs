@@ -1,4 +1,3 @@
-using Pelrevel.PayDaySoftware;
 using Pelrevel.Views;
 using Pelrevel.Models;
 using System;
@@ -14,7 +13,7 @@ using SelfServicePCL;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using pelrevel.mobile.BusinessLayer;
-using pelrevel.mobile.BusinessLayer.Helper;
+using static pelrevel.mobile.BusinessLayer.Helper;
 
 namespace Pelrevel.ViewModels
 {

@@ -10,6 +10,7 @@ namespace Pelrevel.ViewModels
         private string _iconSource;
         private string _labelResource;
         private ICommand _labelCommand;
+        private Color _iconColor;
 
         public bool IsViewVisible
         {

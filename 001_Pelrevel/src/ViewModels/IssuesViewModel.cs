@@ -14,7 +14,7 @@ using pelrevel.mobile;
 using pelrevel.mobile.BusinessLayer;
 using pelrevel.mobile.BusinessLayer.Model;
 using Microsoft.AppCenter.Crashes;
-using StateInformation;
+using static StateInformation;
 using Xamarin.Forms;
 
 namespace Pelrevel.ViewModels

@@ -152,7 +152,7 @@ namespace Pelrevel.ViewModels
         /// Writes the backing fields directly, so no change notification is raised during
         /// construction.
         /// </summary>
-        public NotificationCategoryViewModel(NotificationCategory category, bool permissionGranted, System.Windows.Input.ICommand categoryCommand)
+        public NotificationCategoryViewModel(pelrevel.mobile.BusinessLayer.Model.NotificationCategory category, bool permissionGranted, System.Windows.Input.ICommand categoryCommand)
         {
             SettingCategoryName = category.Name;
             TagName = category.TagName;

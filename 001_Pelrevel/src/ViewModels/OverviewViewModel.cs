@@ -11,9 +11,8 @@ using Pelrevel.Helpers;
 using System.Collections.ObjectModel;
 using Pelrevel.ResX;
 using Pelrevel.Views;
-using StateInformation;
+using static StateInformation;
 using System.Xml.Serialization;
-using pelrevel.mobile.apiDataContract;
 using Pelrevel.BusinessLayer.Model;
 using Microsoft.AppCenter.Crashes;
 

@@ -188,7 +188,7 @@ namespace Pelrevel.ViewModels
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        DependencyService.Get<IDisplayMessage>().ShowToastMessage(offlineMessage, Message.MessageType.Error);
+                        DependencyService.Get<IDisplayMessage>().ShowToastMessage(offlineMessage, pelrevel.mobile.Message.MessageType.Error);
                     });
                 }
             }

@@ -249,14 +249,14 @@ namespace Pelrevel.ViewModels
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.NoDescriptionEntered, Message.MessageType.Error);
+                    DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.NoDescriptionEntered, pelrevel.mobile.Message.MessageType.Error);
                 });
             }
             else if (IssueDescription.Length > 200)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.DescriptionIsToLong, Message.MessageType.Error);
+                    DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.DescriptionIsToLong, pelrevel.mobile.Message.MessageType.Error);
                 });
             }
             else
@@ -404,7 +404,7 @@ namespace Pelrevel.ViewModels
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.IssueRaised, Message.MessageType.Success);
+                DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.IssueRaised, pelrevel.mobile.Message.MessageType.Success);
             });
             LastRefresh refreshDateTimes = RefreshManager.GetLastRefreshDateTime(StateInformation.RefreshType.Issues);
             refreshDateTimes.LastRefreshAttempt = Helper.GetResetDateTime();

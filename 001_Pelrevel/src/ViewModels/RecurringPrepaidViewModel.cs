@@ -176,14 +176,14 @@ namespace Pelrevel.ViewModels
                         {
                             Device.BeginInvokeOnMainThread(() =>
                             {
-                                DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.RestartPlanSuccess, Message.MessageType.Success);
+                                DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.RestartPlanSuccess, pelrevel.mobile.Message.MessageType.Success);
                             });
                         }
                         else
                         {
                             Device.BeginInvokeOnMainThread(() =>
                             {
-                                DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.RestartPlanFailure, Message.MessageType.Error);
+                                DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.RestartPlanFailure, pelrevel.mobile.Message.MessageType.Error);
                             });
                         }
 
@@ -196,14 +196,14 @@ namespace Pelrevel.ViewModels
                         {
                             Device.BeginInvokeOnMainThread(() =>
                             {
-                                DependencyService.Get<IDisplayMessage>().ShowToastMessage(Intent ? AppResources.StartRenewalSuccess : AppResources.StopRenewalSuccess, Message.MessageType.Success);
+                                DependencyService.Get<IDisplayMessage>().ShowToastMessage(Intent ? AppResources.StartRenewalSuccess : AppResources.StopRenewalSuccess, pelrevel.mobile.Message.MessageType.Success);
                             });
                         }
                         else
                         {
                             Device.BeginInvokeOnMainThread(() =>
                             {
-                                DependencyService.Get<IDisplayMessage>().ShowToastMessage(Intent ? AppResources.StartRenewalFailure : AppResources.StopRenewalFailure, Message.MessageType.Error);
+                                DependencyService.Get<IDisplayMessage>().ShowToastMessage(Intent ? AppResources.StartRenewalFailure : AppResources.StopRenewalFailure, pelrevel.mobile.Message.MessageType.Error);
                             });
                         }
                         break;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
+using pelrevel.mobile;
 using pelrevel.mobile.BusinessLayer;
 using Pelrevel.ResX;
 using Pelrevel.BusinessLayer.Model;
@@ -15,7 +16,7 @@ namespace Pelrevel.ViewModels
 	/// Lists the services from AuthServicesList and marks the one whose AccessNo matches the
 	/// overview's primary service. Tapping another row switches the active service.
 	/// </summary>
-	public class ServiceSelectionViewModel:BusyableViewModel
+	public class ServiceSelectionViewModel:BaseViewModel
 	{
 
 		INavigation _navigation;

@@ -1,4 +1,3 @@
-using Pelrevel.BusinessLayer.Helper;
 using Pelrevel.BusinessLayer.Model;
 using pelrevel.mobile.BusinessLayer;
 using pelrevel.mobile.Message;

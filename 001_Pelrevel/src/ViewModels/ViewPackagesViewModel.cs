@@ -11,13 +11,9 @@ using Pelrevel.Triggers;
 using System.Net.Http;
 using Newtonsoft.Json;
 using Pelrevel.Views;
-using pelrevel.mobile.BusinessLayer.Helper;
-using pelrevel.mobile.BusinessLayer.Ordering;
 using Pelrevel.Services;
 using Pelrevel.BusinessLayer.Model;
 using Pelrevel.ResX;
-using Pelrevel.BusinessLayer.Repositories;
-using Pelrevel.BusinessLayer.ViewModels;
 
 namespace Pelrevel.ViewModels
 {
@@ -329,7 +325,7 @@ namespace Pelrevel.ViewModels
                         {
                             if (item is PackageHeaderForPackageDetailsViewModel)
                             {
-                                (item as PackageHeaderForPackageDetailsViewModel).RenewalCharge = string.Format(AppResources.RenewalCharge, BusinessUtilities.GetFormattedRentalCharge((double)sum.Value, tariffPeriod, false));
+                                (item as PackageHeaderForPackageDetailsViewModel).RenewalCharge = string.Format(AppResources.RenewalCharge, Helper.GetFormattedRentalCharge((double)sum.Value, tariffPeriod, false));
                                 (item as PackageHeaderForPackageDetailsViewModel).IsRenewalChargeVisible = true;
                                 (item as PackageHeaderForPackageDetailsViewModel).IsRecurringChargeVisible = false;
                             }

@@ -10,6 +10,11 @@ namespace Pelrevel.Views {
     public partial class AddBoosterToBalance : Pelrevel.Controls.CustomContentPage {
         private AddBoosterViewModel _model;
 
+        /// <summary>
+        /// The service's boosters, without a balance.
+        /// </summary>
+        public AddBoosterToBalance(ServiceItem service) : this(service, null) { }
+
         public AddBoosterToBalance(ServiceItem service, BalanceItem balance){
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, true);

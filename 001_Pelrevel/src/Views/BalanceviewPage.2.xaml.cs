@@ -13,6 +13,10 @@ namespace Pelrevel.Views
 {
     public partial class BalanceviewPage : CustomContentPage
     {
+		private Image ChangeSPandLimitsArrowImage;
+		private Image ViewTopupArrowImage;
+		private SpendControlPopupView SpendControlPopupViewContainer;
+
 		/// <summary>
 		/// Initializes the component.
 		/// </summary>
@@ -84,7 +88,7 @@ namespace Pelrevel.Views
 			spendLimitRow.Children.Add(spendLimitGrid);
 			spendControlStack.Children.Add(spendLimitRow);
 
-			var spendControlList = new BaseListView
+			var spendControlList = new TemplateListView
 			{
 				BackgroundColor = Color.Transparent,
 				HasUnevenRows = false,
@@ -95,12 +99,7 @@ namespace Pelrevel.Views
 			};
 			spendControlList.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsSpendLimit"));
 			spendControlList.SetBinding(ItemsView<Cell>.ItemsSourceProperty, new Binding("SpendControls"));
-			var spendControlTemplate = new DataTemplate();
-			var spendControlTemplateLoader = new ad();
-			spendControlTemplateLoader.parentValues = new object[] { spendControlTemplate, spendControlList, spendControlStack, contentStack, pageStack, rootLayout, this };
-			spendControlTemplateLoader.root = this;
-			((IDataTemplate)spendControlTemplate).LoadTemplate = new Func<object>(spendControlTemplateLoader.LoadDataTemplate);
-			spendControlList.ItemTemplate = spendControlTemplate;
+			spendControlList.ItemTemplate = CreateSpendControlTemplate();
 			spendControlStack.Children.Add(spendControlList);
 			contentStack.Children.Add(spendControlStack);
 
@@ -159,7 +158,7 @@ namespace Pelrevel.Views
 			topUpsRow.Children.Add(topUpsGrid);
 			topUpsContainer.Children.Add(topUpsRow);
 
-			var topUpsList = new BaseListView
+			var topUpsList = new TemplateListView
 			{
 				BackgroundColor = GetStaticResource<Color>("Light"),
 				HasUnevenRows = true,
@@ -171,12 +170,7 @@ namespace Pelrevel.Views
 			topUpsList.SetBinding(VisualElement.HeightRequestProperty, new Binding("Height"));
 			topUpsList.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsTopUpsVisible"));
 			topUpsList.SetBinding(ItemsView<Cell>.ItemsSourceProperty, new Binding("BalanceValidity"));
-			var topUpsTemplate = new DataTemplate();
-			var topUpsTemplateLoader = new ae();
-			topUpsTemplateLoader.parentValues = new object[] { topUpsTemplate, topUpsList, topUpsContainer, topUpsStack, contentStack, pageStack, rootLayout, this };
-			topUpsTemplateLoader.root = this;
-			((IDataTemplate)topUpsTemplate).LoadTemplate = new Func<object>(topUpsTemplateLoader.LoadDataTemplate);
-			topUpsList.ItemTemplate = topUpsTemplate;
+			topUpsList.ItemTemplate = CreateBalanceTemplate();
 			topUpsContainer.Children.Add(topUpsList);
 			topUpsStack.Children.Add(topUpsContainer);
 			contentStack.Children.Add(topUpsStack);
@@ -211,7 +205,7 @@ namespace Pelrevel.Views
 			spendControlPopup.SetBinding(SpendControlPopupView.IsSetByOperatorProperty, new Binding("PopUpIsSetByOperator"));
 			spendControlPopup.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsPopupVisible"));
 			spendControlPopup.SetBinding(SpendControlPopupView.NewLimitProperty, new Binding("PopUpNewLimit"));
-			spendControlPopup.SetBinding(SpendControlPopupView.NewLimitEnteredProperty, new Binding("PopUpNewLimitEntered"));
+			spendControlPopup.SetBinding(SpendControlPopupView.NewLimitEnteredProperty, new Binding("PopUpNewLimitEntered", BindingMode.TwoWay));
 			spendControlPopup.RejectButtonText = TranslateText("Cancel");
 			spendControlPopup.SetBinding(SpendControlPopupView.RejectCommandProperty, new Binding("RejectCommand"));
 			spendControlPopup.SetBinding(SpendControlPopupView.ResetsOnProperty, new Binding("PopUpResetsOn"));

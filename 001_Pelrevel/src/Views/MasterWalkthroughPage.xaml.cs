@@ -6,7 +6,6 @@ using Xamarin.Forms.PlatformConfiguration;
 using Pelrevel.Models;
 using Xamarin.Essentials;
 using Newtonsoft.Json;
-using Pelrevel.OverlayPage;
 using Xamarin.Forms.Xaml;
 using static Newtonsoft.Json.JsonConvert;
 using Pelrevel.Views;

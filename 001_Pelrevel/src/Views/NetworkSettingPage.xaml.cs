@@ -3,8 +3,6 @@ using System;
 using Pelrevel.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Pelrevel.ExceptionHandler;
-using System.Web.Services.Protocols;
 
 namespace Pelrevel.Views
 {

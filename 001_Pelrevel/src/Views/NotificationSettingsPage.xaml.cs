@@ -1,9 +1,6 @@
 using Pelrevel.Controls;
 using Pelrevel.ResX;
-using Pelrevel.Services.App;
 using Pelrevel.ViewModels;
-using Pelrevel.ViewModels.Page;
-using Pelrevel.Views.Page;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;

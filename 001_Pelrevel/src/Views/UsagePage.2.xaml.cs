@@ -1,9 +1,6 @@
 using Pelrevel.CellSelectors;
-using Pelrevel.CellTemplate;
 using Pelrevel.Helpers;
-using Pelrevel.Interface;
 using Pelrevel.Models;
-using Pelrevel.RecycleViewTemplate;
 using Pelrevel.Services;
 using Pelrevel.Views.ContentViews;
 using Xamarin.Forms;
@@ -11,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pelrevel.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UsagePage : ContentPage
     {
         public UsagePage()

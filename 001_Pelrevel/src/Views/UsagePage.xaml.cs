@@ -46,6 +46,7 @@ namespace Pelrevel.Views
             UsageTabbedLists.BindingContext = _viewModel;
 
             UsageTabbedLists.Create(_viewModel.TabbedFrame);
+            SortListView.ItemTemplate = new DataTemplate(CreateSortOptionCell);
             filterView.BindingContext = _viewModel;
             FilterViewTranslate();
         }

@@ -45,7 +45,7 @@ namespace Pelrevel.Views
             if (_viewModel.Items1.Count == 0)
             {
                 // Display the error
-                DependencyService.Get<IDisplayMessage>(DependencyFetchTarget.GlobalInstance).ShowToastMessage(AppResources.PackageDetailsNotFound, Message.MessageType.Info);
+                DependencyService.Get<IDisplayMessage>(DependencyFetchTarget.GlobalInstance).ShowToastMessage(AppResources.PackageDetailsNotFound, pelrevel.mobile.Message.MessageType.Info);
 
                 // Popping from OnAppearing runs after the toast is shown, so the notice stays
                 // visible on the previous page. The await is needed because async void swallows

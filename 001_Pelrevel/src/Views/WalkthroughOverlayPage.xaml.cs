@@ -9,7 +9,6 @@ using Pelrevel.Controls;
 using Xamarin.Essentials;
 using Pelrevel.Models;
 using Pelrevel.ResX;
-using Pelrevel.Singletons;
 
 namespace Pelrevel.Views
 {

@@ -10,7 +10,7 @@ using Xamarin.Forms.Internals;
 
 namespace SelfServicePCL.DataLayer
 {
-    [Preserve(AllMembers = true)]
+    [Xamarin.Forms.Internals.Preserve(AllMembers = true)]
     public static class DatabaseLayer
     {
         public static void CreateAllTables()

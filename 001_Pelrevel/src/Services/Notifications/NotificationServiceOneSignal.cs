@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using pelrevel.mobile;
-using pelrevel.mobile.BusinessLayer.Helper;
+using static pelrevel.mobile.BusinessLayer.Helper;
 using Newtonsoft.Json;
 using OneSignalSDK.Xamarin;
 using Xamarin.Essentials;

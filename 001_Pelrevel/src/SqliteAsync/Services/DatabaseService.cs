@@ -12,7 +12,7 @@ using Xamarin.Forms;
 
 namespace SqliteAsync.Services
 {
-    [Preserve(AllMembers = true)]
+    [Xamarin.Forms.Internals.Preserve(AllMembers = true)]
     public class DatabaseService
     {
         private static DatabaseService _instance;

@@ -1,6 +1,5 @@
 using Pelrevel.Controls;
 using Pelrevel.Models;
-using Pelrevel.ViewModels.ContentViews;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using theme = Pelrevel.Helpers.DeviceTheme_Helper;
 using Pelrevel.Helpers;
 
 namespace Pelrevel.Views.ContentViews

@@ -1,4 +1,3 @@
-using Pelrevel.Assets.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Pelrevel.ViewModels;

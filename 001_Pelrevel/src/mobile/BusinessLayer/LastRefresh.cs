@@ -12,7 +12,7 @@ namespace pelrevel.mobile.BusinessLayer
     /// <summary>
     /// One row per refresh type. The primary key allows a single entry per type.
     /// </summary>
-    [Preserve(AllMembers = true)]
+    [Xamarin.Forms.Internals.Preserve(AllMembers = true)]
     public class LastRefresh
     {
         [PrimaryKey, Unique]

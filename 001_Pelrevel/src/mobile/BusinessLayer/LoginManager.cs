@@ -12,7 +12,6 @@ using Pelrevel.Helpers;
 using Pelrevel.ResX;
 using Pelrevel.Models;
 using Microsoft.AppCenter.Analytics;
-using Pelrevel.Utilities;
 using SQLitePCL;
 using SqliteAsync.Services;
 using System.Net;
@@ -20,7 +19,6 @@ using System.Net.Http;
 using System.Security.Cryptography;
 using IdentityModel.Client;
 using Newtonsoft.Json;
-using Pelrevel.Alert;
 using System.Text;
 
 

@@ -19,7 +19,7 @@ namespace pelrevel.mobile.BusinessLayer
     /// <summary>
     /// Payment history entry. The date and amount texts are recomputed on every read.
     /// </summary>
-    [Preserve(AllMembers = true)]
+    [Xamarin.Forms.Internals.Preserve(AllMembers = true)]
     public class PaymentItem : BusinessEntityBase
     {
         public long TransDt { get; set; }

@@ -9,6 +9,21 @@ namespace Pelrevel.Custom.Lobster.Controls
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class LobsterCarouselCardView : CarouselItemView
 	{
+		// Named parts of the card, assigned in InitializeComponent below (there is no XAML).
+		private Grid CardGridView;
+		private Grid TopSection;
+		private AbsoluteLayout ViewMoreIcon;
+		private AbsoluteLayout MiddleSection;
+		private LobsterDataDonut DataDonut;
+		private CustomButton ServiceOutOfUseButton;
+		private Grid BottomSection;
+		private Label RemainingCreditLabel;
+		private Label ExVatLabel;
+		private CustomButton TopUpButton;
+		private AbsoluteLayout ReverseTopView;
+		private Image ExitIcon;
+		private CardViewOptions ReverseMiddleView;
+
 		public LobsterCarouselCardView()
 		{
             string colourString = "#E0DEDE";

@@ -8,7 +8,7 @@ namespace pelrevel.mobile.BusinessLayer.Contracts
     /// The root class for persisted entities. Id is the SQLite primary key and is never
     /// auto-incremented, so callers must assign unique values.
     /// </summary>
-    [Preserve(AllMembers = true)]
+    [Xamarin.Forms.Internals.Preserve(AllMembers = true)]
     public abstract class BusinessEntityBase : ObservableObject
     {
         [PrimaryKey] public int Id { get; set; }
