@@ -2,7 +2,17 @@
 // code on a phone, registered with DependencyService as the phone's are.
 using System;
 using System.IO;
+using System.Net.Http;
+using System.Threading.Tasks;
 using Pelrevel;
+using Pelrevel.Controls;
+using Pelrevel.Helpers;
+using Pelrevel.Models;
+using Pelrevel.Services.BiometricAuthentication;
+using Pelrevel.WebServiceLayer;
+using pelrevel.mobile;
+using pelrevel.mobile.Message;
+using pelrevel.mobile.Web;
 using SqliteAsync;
 using Xamarin.Forms;
 
@@ -21,11 +31,127 @@ namespace Pelrevel.Headless
             }
         }
 
+        /// <summary>The app's version name as the store installed it (the server checks the release number, not this).</summary>
+        public static string VersionName { get; set; } = "22.2.0.13";
+
+        /// <summary>Whether notifications are allowed for the app in the device's settings.</summary>
+        public static bool NotificationsEnabled { get; set; } = true;
+
+        /// <summary>
+        /// The user's answer to a fingerprint prompt: "matched", "failed", "cancel" (the prompt's cancel button) or
+        /// anything else, null too, for a dismissed prompt. Asked on a worker thread; it may wait for the user.
+        /// </summary>
+        public static Func<string> FingerAnswer { get; set; }
+
+        /// <summary>What closing the app does.</summary>
+        public static Action Quit { get; set; } = () => Environment.Exit(0);
+
         public static void Register()
         {
             DependencyService.Register<ISqLite, HeadlessSqLite>();
             DependencyService.Register<ILogService, FileLogService>();
             DependencyService.Register<IRegionCultureInfo, RegionCultureInfo>();
+            DependencyService.Register<IHttpClientFactory, HttpClientFactory>();
+            DependencyService.Register<VersionManager, HeadlessVersionManager>();
+            DependencyService.Register<INotificationsInterface, NotificationsInterface>();
+            DependencyService.Register<IDisplayMessage, ConsoleMessages>();
+            DependencyService.Register<ISaveFile, SaveFile>();
+            DependencyService.Register<IAppHandler, AppHandler>();
+            DependencyService.Register<ITerminateApp, TerminateApp>();
+            DependencyService.Register<IBiometricAuthentication, BiometricAuthentication>();
+        }
+
+        /// <summary>
+        /// What MainActivity records after loading the app and on every resume: this device has a fingerprint
+        /// sensor with a finger enrolled.
+        /// </summary>
+        public static void CheckBiometrics()
+        {
+            SecureStorageHelper.SetAsync(Constants.BiometricAvailable, "true");
+            SecureStorageHelper.SetAsync(Constants.BiometricNonEnrolled, "false");
+        }
+    }
+
+    /// <summary>Clients on the plain .NET handler, under the app's timeout handler.</summary>
+    public class HttpClientFactory : IHttpClientFactory
+    {
+        public HttpClient CreateHttpClient(TimeoutHandler handler)
+        {
+            handler.InnerHandler = new HttpClientHandler();
+            return new HttpClient(handler) { MaxResponseContentBufferSize = 5000000 };
+        }
+    }
+
+    public class HeadlessVersionManager : VersionManager
+    {
+        public string GetVersion() => DeviceServices.VersionName + " (13)";
+
+        public string GetVersionName() => DeviceServices.VersionName;
+    }
+
+    public class NotificationsInterface : INotificationsInterface
+    {
+        public bool registeredForNotifications() => DeviceServices.NotificationsEnabled;
+    }
+
+    /// <summary>Toasts and alerts, written on the screen.</summary>
+    public class ConsoleMessages : IDisplayMessage
+    {
+        public void ShowToastMessage(string message, MessageType mt) => Console.WriteLine("[toast] " + message);
+
+        public void ShowAlertMessage(string title, string message) => Console.WriteLine("[alert] " + title + ": " + message);
+    }
+
+    /// <summary>Saves a document into the data folder and opens it, as the phone opens it in a viewer.</summary>
+    public class SaveFile : ISaveFile
+    {
+        public Task<string> SaveFiles(string filename, byte[] bytes)
+        {
+            var path = Path.Combine(DeviceServices.DataFolder, filename);
+            File.WriteAllBytes(path, bytes);
+            Console.WriteLine("[opens " + path + "]");
+            return Task.FromResult(path);
+        }
+    }
+
+    /// <summary>No partner app is installed here, so the app opens its store address instead.</summary>
+    public class AppHandler : IAppHandler
+    {
+        public bool LaunchApp(string uri) => false;
+    }
+
+    public class TerminateApp : ITerminateApp
+    {
+        public void CloseApp() => DeviceServices.Quit();
+    }
+
+    /// <summary>
+    /// The fingerprint prompt: the user's answer comes back later on the UI thread through MessagingCenter, as
+    /// MainActivity's prompt callback sends it (in 001's BiometricAuthType names).
+    /// </summary>
+    public class BiometricAuthentication : IBiometricAuthentication
+    {
+        public void Authenticate(string Title, string Description, string CancelButtonText)
+        {
+            Console.WriteLine("[fingerprint] " + Title + ": " + Description + " [" + CancelButtonText + "]");
+            Task.Run(() =>
+            {
+                var answer = DeviceServices.FingerAnswer?.Invoke()?.Trim().ToLowerInvariant();
+                var result = answer == "matched" ? BiometricAuthType.Success
+                    : answer == "failed" ? BiometricAuthType.Failed
+                    : answer == "cancel" ? BiometricAuthType.CancelledByUser
+                    : BiometricAuthType.Cancelled;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    if (result == BiometricAuthType.Success || result == BiometricAuthType.Failed)
+                        SecureStorageHelper.SetAsync(Constants.IsBiometricAuthenticate, result == BiometricAuthType.Success ? "true" : "false");
+                    MessagingCenter.Send<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata, result);
+                });
+            });
+        }
+
+        public void CheckBiometricAvailability()
+        {
         }
     }
 
