@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using pelrevel.mobile;
 using pelrevel.mobile.BusinessLayer;
@@ -252,7 +253,7 @@ namespace Pelrevel
             if (WalkthroughEnabled)
             {
                 Helper.Logger.Info("PelrevelApp", "App - Checking for MasterWalkthroughPage");
-                if (((Current.MainPage as NavigationPage)?.RootPage as MasterWalkthroughPage) is MasterWalkthroughPage mwp)
+                if (((Current.MainPage as NavigationPage)?.Navigation.NavigationStack.FirstOrDefault() as MasterWalkthroughPage) is MasterWalkthroughPage mwp)
                 {
                     Helper.Logger.Info("PelrevelApp", "App - Removing children from MasterWalkthroughPage");
                     mwp.RemoveAllChildrenFromPage();

@@ -41,7 +41,7 @@ namespace Pelrevel.Headless
         /// The user's answer to a fingerprint prompt: "matched", "failed", "cancel" (the prompt's cancel button) or
         /// anything else, null too, for a dismissed prompt. Asked on a worker thread; it may wait for the user.
         /// </summary>
-        public static Func<string> FingerAnswer { get; set; }
+        public static Func<string, string> FingerAnswer { get; set; }
 
         /// <summary>What closing the app does.</summary>
         public static Action Quit { get; set; } = () => Environment.Exit(0);
@@ -97,9 +97,9 @@ namespace Pelrevel.Headless
     /// <summary>Toasts and alerts, written on the screen.</summary>
     public class ConsoleMessages : IDisplayMessage
     {
-        public void ShowToastMessage(string message, MessageType mt) => Console.WriteLine("[toast] " + message);
+        public void ShowToastMessage(string message, MessageType mt) => HeadlessWindow.Note("toast: " + message);
 
-        public void ShowAlertMessage(string title, string message) => Console.WriteLine("[alert] " + title + ": " + message);
+        public void ShowAlertMessage(string title, string message) => HeadlessWindow.Note("toast: " + title + ": " + message);
     }
 
     /// <summary>Saves a document into the data folder and opens it, as the phone opens it in a viewer.</summary>
@@ -109,7 +109,7 @@ namespace Pelrevel.Headless
         {
             var path = Path.Combine(DeviceServices.DataFolder, filename);
             File.WriteAllBytes(path, bytes);
-            Console.WriteLine("[opens " + path + "]");
+            HeadlessWindow.Note("opens " + path);
             return Task.FromResult(path);
         }
     }
@@ -133,10 +133,9 @@ namespace Pelrevel.Headless
     {
         public void Authenticate(string Title, string Description, string CancelButtonText)
         {
-            Console.WriteLine("[fingerprint] " + Title + ": " + Description + " [" + CancelButtonText + "]");
             Task.Run(() =>
             {
-                var answer = DeviceServices.FingerAnswer?.Invoke()?.Trim().ToLowerInvariant();
+                var answer = DeviceServices.FingerAnswer?.Invoke(Title + ": " + Description)?.Trim().ToLowerInvariant();
                 var result = answer == "matched" ? BiometricAuthType.Success
                     : answer == "failed" ? BiometricAuthType.Failed
                     : answer == "cancel" ? BiometricAuthType.CancelledByUser

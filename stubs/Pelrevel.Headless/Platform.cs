@@ -18,8 +18,10 @@ namespace Pelrevel.Headless
     /// <summary>The UI thread: a queue of work run in order on one thread, which is also its SynchronizationContext.</summary>
     public sealed class UiThread : SynchronizationContext
     {
-        private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+        private readonly BlockingCollection<(Action Work, bool Counted)> queue = new BlockingCollection<(Action, bool)>();
         private readonly Thread thread;
+        private int pending;
+        private long posts;
 
         public UiThread()
         {
@@ -28,8 +30,13 @@ namespace Pelrevel.Headless
                 SetSynchronizationContext(this);
                 foreach (var work in queue.GetConsumingEnumerable())
                 {
-                    try { work(); }
+                    try { work.Work(); }
                     catch (Exception e) { Console.Error.WriteLine("Unhandled on the UI thread: " + e); }
+                    finally
+                    {
+                        if (work.Counted)
+                            Interlocked.Decrement(ref pending);
+                    }
                 }
             }) { IsBackground = true, Name = "UI" };
             thread.Start();
@@ -37,7 +44,23 @@ namespace Pelrevel.Headless
 
         public bool IsUiThread => Thread.CurrentThread == thread;
 
-        public override void Post(SendOrPostCallback d, object state) => queue.Add(() => d(state));
+        /// <summary>True while posted work waits or runs.</summary>
+        public bool Busy => Volatile.Read(ref pending) > 0;
+
+        /// <summary>How many pieces of work were posted so far; a change means the app is still at work.</summary>
+        public long Posts => Interlocked.Read(ref posts);
+
+        public override void Post(SendOrPostCallback d, object state) => Add(() => d(state));
+
+        private void Add(Action work)
+        {
+            Interlocked.Increment(ref pending);
+            Interlocked.Increment(ref posts);
+            queue.Add((work, true));
+        }
+
+        /// <summary>Work that does not count as the app being busy: animation frames, which may never stop.</summary>
+        public void PostFrame(Action work) => queue.Add((work, false));
 
         public override void Send(SendOrPostCallback d, object state) => Invoke(() => { d(state); return Task.FromResult(0); });
 
@@ -47,7 +70,7 @@ namespace Pelrevel.Headless
             if (IsUiThread)
                 throw new InvalidOperationException("Invoke from the UI thread would wait for itself");
             var done = new TaskCompletionSource<T>();
-            queue.Add(async () =>
+            Add(async () =>
             {
                 try { done.SetResult(await work()); }
                 catch (Exception e) { done.SetException(e); }
@@ -56,6 +79,8 @@ namespace Pelrevel.Headless
         }
 
         public void Invoke(Action work) => Invoke(() => { work(); return Task.FromResult(0); });
+
+        public T Get<T>(Func<T> work) => Invoke(() => Task.FromResult(work()));
     }
 
     public static class HeadlessPlatform
@@ -140,11 +165,12 @@ namespace Pelrevel.Headless
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Http.GetStreamAsync(uri, cancellationToken);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        /// <summary>UriImageSource's cache, in the data folder.</summary>
+        public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStore(Path.Combine(DeviceServices.DataFolder, "cache"));
 
-        public void OpenUriAction(Uri uri) => Console.WriteLine("[opens " + uri + "]");
+        public void OpenUriAction(Uri uri) => HeadlessWindow.Note("opens " + uri);
 
-        public void QuitApplication() => Environment.Exit(0);
+        public void QuitApplication() => HeadlessWindow.Close();
     }
 
     internal sealed class HeadlessTicker : Ticker
@@ -157,13 +183,39 @@ namespace Pelrevel.Headless
             this.ui = ui;
         }
 
-        protected override void EnableTimer() => timer = new Timer(_ => ui.Post(__ => SendSignals(), null), null, 16, 16);
+        protected override void EnableTimer() => timer = new Timer(_ => ui.PostFrame(() => SendSignals()), null, 16, 16);
 
         protected override void DisableTimer()
         {
             timer?.Dispose();
             timer = null;
         }
+    }
+
+    internal sealed class FolderStore : IIsolatedStorageFile
+    {
+        private readonly string root;
+
+        public FolderStore(string root)
+        {
+            this.root = root;
+            Directory.CreateDirectory(root);
+        }
+
+        private string Full(string path) => Path.Combine(root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     internal sealed class HeadlessDeviceInfo : DeviceInfo

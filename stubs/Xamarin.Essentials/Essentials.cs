@@ -98,7 +98,7 @@ namespace Xamarin.Essentials
     {
         public static Task OpenAsync(Uri uri)
         {
-            Console.WriteLine("[opens " + uri + "]");
+            Headless.HeadlessEssentials.Opened(uri);
             return Task.CompletedTask;
         }
     }
@@ -109,6 +109,9 @@ namespace Xamarin.Essentials.Headless
     /// <summary>What the host sets: the network state and the contact picker's answer.</summary>
     public static class HeadlessEssentials
     {
+        /// <summary>Where Launcher.OpenAsync shows the address it opens.</summary>
+        public static Action<Uri> Opened { get; set; } = uri => Console.WriteLine("[opens " + uri + "]");
+
         private static NetworkAccess networkAccess = NetworkAccess.Internet;
 
         /// <summary>Setting it raises Connectivity.ConnectivityChanged on the caller's thread, as a network change does.</summary>

@@ -24,10 +24,12 @@ namespace Pelrevel.Controls
         /// Typed Color? with a null default; painting reads the cached SKColor with .Value, so both
         /// colours must be set before the first paint.
         /// </summary>
-        public static readonly BindableProperty WalkthroughBackgroundColorProperty = BindableProperty.Create(nameof(WalkthroughBackgroundColor), typeof(Color?), typeof(WalkthroughHandler), null, BindingMode.TwoWay);
+        public static readonly BindableProperty WalkthroughBackgroundColorProperty = BindableProperty.Create(nameof(WalkthroughBackgroundColor), typeof(Color?), typeof(WalkthroughHandler), null, BindingMode.TwoWay,
+            propertyChanged: (bindable, oldValue, newValue) => ((WalkthroughHandler)bindable)._walkthroughBackgroundColor = ((Color?)newValue)?.ToSKColor());
         SKColor? _walkthroughBackgroundColor;
 
-        public static readonly BindableProperty WalkthroughHighlightColorProperty = BindableProperty.Create(nameof(WalkthroughHighlightColor), typeof(Color?), typeof(WalkthroughHandler), null, BindingMode.TwoWay);
+        public static readonly BindableProperty WalkthroughHighlightColorProperty = BindableProperty.Create(nameof(WalkthroughHighlightColor), typeof(Color?), typeof(WalkthroughHandler), null, BindingMode.TwoWay,
+            propertyChanged: (bindable, oldValue, newValue) => ((WalkthroughHandler)bindable)._walkthroughHighlightColor = ((Color?)newValue)?.ToSKColor());
         SKColor? _walkthroughHighlightColor;
 
         #endregion Public Fields
@@ -93,10 +95,9 @@ namespace Pelrevel.Controls
             get { return (Color?)GetValue(WalkthroughBackgroundColorProperty); }
             set
             {
+                // The property's change callback keeps an SKColor copy, so painting needs no
+                // conversion however the value is set.
                 SetValue(WalkthroughBackgroundColorProperty, value);
-                // Keeps an SKColor copy so painting needs no conversion; setting GetValue alone
-                // through a binding bypasses this cache.
-                _walkthroughBackgroundColor = value?.ToSKColor();
                 CanvasView.InvalidateSurface();
             }
         }
@@ -107,7 +108,6 @@ namespace Pelrevel.Controls
             set
             {
                 SetValue(WalkthroughHighlightColorProperty, value);
-                _walkthroughHighlightColor = value?.ToSKColor();
                 CanvasView.InvalidateSurface();
             }
         }

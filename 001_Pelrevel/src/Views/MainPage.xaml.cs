@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using pelrevel.mobile.BusinessLayer;
@@ -67,7 +68,7 @@ namespace Pelrevel.Views
                 case nameof(AboutPage): Open(new AboutPage()); break;
                 case Walkthrough:
                     var navigationPage = Application.Current.MainPage as NavigationPage;
-                    (navigationPage?.RootPage as MasterWalkthroughPage)?.InitializeWalkthrough(navigationPage, true);
+                    (navigationPage?.Navigation.NavigationStack.FirstOrDefault() as MasterWalkthroughPage)?.InitializeWalkthrough(navigationPage, true);
                     break;
                 case Logout: SignOut(); break;
             }
