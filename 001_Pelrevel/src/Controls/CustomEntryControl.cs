@@ -4,7 +4,7 @@ namespace Pelrevel.Controls
 {
     /// <summary>
     /// Underlined Entry; its platform renderer colours the underline from the enabled and focus
-    /// state, with EnabledColour for the enabled line.
+    /// state. EnabledColour is the colour the views give for the enabled line.
     /// </summary>
     public class CustomEntryControl : Entry
     {

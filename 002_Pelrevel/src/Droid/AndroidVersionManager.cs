@@ -6,6 +6,7 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Pelrevel.Droid.AndroidVersionManager))]
 namespace Pelrevel.Droid
 {
     public class AndroidVersionManager : VersionManager

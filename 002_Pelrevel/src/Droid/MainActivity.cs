@@ -37,7 +37,7 @@ namespace Pelrevel.Droid
     /// itself rather than recreating it, so the static prompt and callback are not rebuilt on
     /// rotation.
     /// </summary>
-    [Activity(Label = "My Galrilor", Icon = "@drawable/icon", Theme = "@style/MyTheme", ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation, ScreenOrientation = ScreenOrientation.Portrait)]
+    [Activity(Label = "My Galrilor", MainLauncher = true, Icon = "@drawable/icon", Theme = "@style/MyTheme", ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation, ScreenOrientation = ScreenOrientation.Portrait)]
     public class MainActivity : FormsAppCompatActivity
     {
 
@@ -312,15 +312,15 @@ namespace Pelrevel.Droid
                     // A single failed match, such as an unrecognised finger, records "false" even
                     // though the prompt stays open for another attempt.
                     SecureStorageHelper.SetAsync(Constants.IsBiometricAuthenticate, "false");
-                    MessagingCenter.Send<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata, BiometricAuthType.Fail);
+                    MessagingCenter.Send<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata, BiometricAuthType.Failed);
                 },
                 CanceledbyUser = () =>
                 {
-                    MessagingCenter.Send<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata, BiometricAuthType.UserCancel);
+                    MessagingCenter.Send<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata, BiometricAuthType.CancelledByUser);
                 },
                 Canceled = () =>
                 {
-                    MessagingCenter.Send<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata, BiometricAuthType.AppCancel);
+                    MessagingCenter.Send<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata, BiometricAuthType.Cancelled);
                 }
             };
 
@@ -458,7 +458,7 @@ namespace Pelrevel.Droid
     /// <summary>
     /// Disabled in the manifest, so it receives no broadcasts unless enabled at run time.
     /// </summary>
-    [BroadcastReceiver(Enabled = false)]
+    [BroadcastReceiver(Enabled = false, Exported = false)]
     [IntentFilter(new[] { Intent.ActionMyPackageReplaced })]
     public class PackageReplacedReceiver : BroadcastReceiver
     {

@@ -3,6 +3,7 @@ using Android.Content.PM;
 using AndroidX.Core.App;
 using Pelrevel.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Pelrevel.Droid.NotificationsInterface))]
 namespace Pelrevel.Droid
 {
     /// <summary>

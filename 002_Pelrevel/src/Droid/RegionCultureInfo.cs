@@ -3,6 +3,7 @@ using System.Linq;
 using Android.OS;
 using Pelrevel.Droid;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Pelrevel.Droid.RegionCultureInfo))]
 namespace Pelrevel.Droid
 {
     /// <summary>

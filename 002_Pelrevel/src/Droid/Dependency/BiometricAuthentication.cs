@@ -9,7 +9,6 @@ using Java.Security;
 using Javax.Crypto;
 using Plugin.CurrentActivity;
 using Plugin.Permissions.Abstractions;
-using SelfServicePCL.Analytics;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using System.Security.Cryptography;

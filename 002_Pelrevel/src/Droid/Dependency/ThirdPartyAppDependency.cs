@@ -2,6 +2,7 @@ using Android.Content;
 using Android.Content.PM;
 using Pelrevel.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Pelrevel.Droid.Dependency.ThirdPartyAppDependency))]
 namespace Pelrevel.Droid.Dependency
 {
     class ThirdPartyAppDependency : IAppHandler

@@ -14,7 +14,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ResolutionGroupName("Pelrevel")]
+[assembly: ResolutionGroupName("Xamarin")]
 [assembly: ExportEffect(typeof(AndroidStatusBarEffect), nameof(StatusBarEffect))]
 namespace Pelrevel.Droid.Effects
 {

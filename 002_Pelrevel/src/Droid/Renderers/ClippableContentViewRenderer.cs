@@ -7,7 +7,6 @@ using Xamarin.Forms.Platform.Android;
 using Pelrevel.Droid.Renderers;
 using Pelrevel.Controls;
 
-[assembly: ExportRenderer(typeof(ClippableContentView), typeof(ClippableContentViewRenderer))]
 namespace Pelrevel.Droid.Renderers
 {
 	/// <summary>

@@ -8,6 +8,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ViewRenderer = Xamarin.Forms.Platform.Android.ViewRenderer<Pelrevel.Controls.HybridWebView, Android.Webkit.WebView>;
 
+[assembly: ExportRenderer(typeof(HybridWebView), typeof(HybridWebViewRenderer))]
 namespace Pelrevel.Droid.Renderers
 {
     /// <summary>
@@ -29,7 +30,7 @@ namespace Pelrevel.Droid.Renderers
             // The WebView is created once; later element changes reuse the existing control.
             if (Control == null)
             {
-                WebView webView = new WebView(_context);
+                var webView = new Android.Webkit.WebView(_context);
                 webView.Settings.JavaScriptEnabled = true;
                 webView.Settings.DomStorageEnabled = true;
                 // The client receives this renderer; the two public methods below forward to the
@@ -81,6 +82,34 @@ namespace Pelrevel.Droid.Renderers
         {
             HybridWebView element = Element;
             element?.ShouldOverrideUrlLoading();
+        }
+    }
+
+    /// <summary>
+    /// Reports each page the hosted payment opens to the view, where the view model looks for the
+    /// success indicator; a cancelled (/canceled) or declined (/error) payment page leaves it.
+    /// </summary>
+    public class CustomWebViewClient : WebViewClient
+    {
+        readonly HybridWebViewRenderer _renderer;
+
+        public CustomWebViewClient(HybridWebViewRenderer renderer)
+        {
+            _renderer = renderer;
+        }
+
+        /// <summary>
+        /// Called once per page, after redirects, so a form post that redirects to the result page
+        /// is reported with the result page's address.
+        /// </summary>
+        public override void OnPageStarted(Android.Webkit.WebView view, string url, Android.Graphics.Bitmap favicon)
+        {
+            base.OnPageStarted(view, url, favicon);
+            _renderer.WebViewNavigating(url);
+            if (url.Contains("/canceled") || url.Contains("/error"))
+            {
+                _renderer.ShouldOverrideUrlLoading();
+            }
         }
     }
 }

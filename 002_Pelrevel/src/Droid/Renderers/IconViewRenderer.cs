@@ -9,6 +9,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using LightingColorFilter = Android.Graphics.LightingColorFilter;
 
+[assembly: ExportRenderer(typeof(IconView), typeof(IconViewRenderer))]
 namespace Pelrevel.Droid.Renderers
 {
     /// <summary>

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using Xamarin.Forms.Platform.Android;
 using Android.Views;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CustomEntryControl), typeof(Pelrevel.Droid.Renderers.LobsterCustomEntryControlRenderer))]
 namespace Pelrevel.Droid.Renderers
 {
     public class LobsterCustomEntryControlRenderer : CustomEntryControlRenderer

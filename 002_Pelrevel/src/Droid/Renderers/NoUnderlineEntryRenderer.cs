@@ -4,6 +4,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Pelrevel.Controls.NoUnderlineEntry), typeof(Pelrevel.Droid.Renderers.NoUnderlineEntryRenderer))]
 namespace Pelrevel.Droid.Renderers
 {
     [Obsolete]

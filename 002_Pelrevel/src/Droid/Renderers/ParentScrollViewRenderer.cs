@@ -5,6 +5,7 @@ using Java.Lang;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(ParentScrollView), typeof(Pelrevel.Droid.Renderers.ParentScrollViewRenderer))]
 namespace Pelrevel.Droid.Renderers
 {
     /// <summary>

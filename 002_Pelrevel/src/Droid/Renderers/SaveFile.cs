@@ -11,6 +11,7 @@ using Plugin.Permissions.Abstractions;
 using File = Java.IO.File;
 using Uri = Android.Net.Uri;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Pelrevel.Droid.Renderers.SaveFile))]
 namespace Pelrevel.Droid.Renderers
 {
     /// <summary>

@@ -7,7 +7,7 @@ using Java.Lang;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(CustomListView), typeof(TemplateListViewRenderer))]
+[assembly: ExportRenderer(typeof(TemplateListView), typeof(TemplateListViewRenderer))]
 namespace Pelrevel.Droid.Renderers
 {
     /// <summary>

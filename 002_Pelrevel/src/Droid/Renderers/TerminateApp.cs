@@ -1,5 +1,6 @@
 using Pelrevel.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Pelrevel.Droid.Renderers.TerminateApp))]
 namespace Pelrevel.Droid.Renderers
 {
     public class TerminateApp : ITerminateApp

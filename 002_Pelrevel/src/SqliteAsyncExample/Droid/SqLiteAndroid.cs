@@ -2,6 +2,7 @@ using pelrevel.mobile.droid;
 using System;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SqliteAsyncExample.Droid.SqLiteAndroid))]
 namespace SqliteAsyncExample.Droid
 {
     public class SqLiteAndroid : SqliteAsync.SqLiteBase

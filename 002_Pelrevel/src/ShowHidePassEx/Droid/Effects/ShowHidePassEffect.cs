@@ -3,7 +3,9 @@ using Android.Views;
 using Android.Widget;
 using pelrevel.mobile.droid;
 using Xamarin.Forms.Platform.Android;
+using Resource = Pelrevel.Droid.Resource;
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(ShowHidePassEx.Droid.Effects.ShowHidePassEffect), "ShowHidePassEffect")]
 namespace ShowHidePassEx.Droid.Effects
 {
     public class ShowHidePassEffect : PlatformEffect

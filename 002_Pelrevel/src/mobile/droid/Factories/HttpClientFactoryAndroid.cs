@@ -12,6 +12,7 @@ using pelrevel.mobile.droid;
 using Java.Lang;
 using Java.Security;
 
+[assembly: Xamarin.Forms.Dependency(typeof(pelrevel.mobile.droid.Factories.HttpClientFactoryAndroid))]
 namespace pelrevel.mobile.droid.Factories
 {
     [Preserve(AllMembers = true)]

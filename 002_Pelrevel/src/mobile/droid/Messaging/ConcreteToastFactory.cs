@@ -6,7 +6,7 @@ using Android.Widget;
 using Android.Content.Res;
 using Android.Graphics;
 
-
+[assembly: Xamarin.Forms.Dependency(typeof(pelrevel.mobile.droid.Messaging.ConcreteToastFactory))]
 namespace pelrevel.mobile.droid.Messaging
 {
     public class ConcreteToastFactory : IDisplayMessage
