@@ -1,9 +1,10 @@
 // Stand-in for the OneSignalSDK.Xamarin push-service package, which no registry here serves.
 // A plain push service kept in memory: it keeps the external user id and the tags it is given
-// and returns them from GetTags. Nothing is sent anywhere.
+// and returns them from GetTags, and tells the app when the user opens a notification. Nothing is sent anywhere.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using OneSignalSDK.Xamarin.Core;
 
 namespace OneSignalSDK.Xamarin
 {
@@ -16,6 +17,14 @@ namespace OneSignalSDK.Xamarin
         public string AppId { get; private set; }
         public bool PushEnabled { get; set; }
         public string ExternalUserId { get; private set; }
+
+        public delegate void NotificationOpenedDelegate(NotificationOpenedResult result);
+
+        public event NotificationOpenedDelegate NotificationOpened;
+
+        /// <summary>The user opens a notification carrying <paramref name="additionalData"/>, as the push service delivers it.</summary>
+        public void Open(Dictionary<string, object> additionalData) =>
+            NotificationOpened?.Invoke(new NotificationOpenedResult { notification = new Notification { additionalData = additionalData } });
 
         public void Initialize(string appId) => AppId = appId;
 
@@ -62,5 +71,18 @@ namespace OneSignalSDK.Xamarin
             lock (tags)
                 return Task.FromResult(tags.ToDictionary(pair => pair.Key, pair => pair.Value));
         }
+    }
+}
+
+namespace OneSignalSDK.Xamarin.Core
+{
+    public sealed class NotificationOpenedResult
+    {
+        public Notification notification;
+    }
+
+    public sealed class Notification
+    {
+        public Dictionary<string, object> additionalData;
     }
 }

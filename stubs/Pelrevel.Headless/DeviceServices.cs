@@ -127,7 +127,8 @@ namespace Pelrevel.Headless
 
     /// <summary>
     /// The fingerprint prompt: the user's answer comes back later on the UI thread through MessagingCenter, as
-    /// MainActivity's prompt callback sends it (in 001's BiometricAuthType names).
+    /// MainActivity's prompt callback sends it (in 001's BiometricAuthType names). A finger that does not match
+    /// leaves the prompt open, as Android's does: the user is asked again.
     /// </summary>
     public class BiometricAuthentication : IBiometricAuthentication
     {
@@ -135,17 +136,23 @@ namespace Pelrevel.Headless
         {
             Task.Run(() =>
             {
-                var answer = DeviceServices.FingerAnswer?.Invoke(Title + ": " + Description)?.Trim().ToLowerInvariant();
-                var result = answer == "matched" ? BiometricAuthType.Success
-                    : answer == "failed" ? BiometricAuthType.Failed
-                    : answer == "cancel" ? BiometricAuthType.CancelledByUser
-                    : BiometricAuthType.Cancelled;
-                Device.BeginInvokeOnMainThread(() =>
+                BiometricAuthType result;
+                do
                 {
-                    if (result == BiometricAuthType.Success || result == BiometricAuthType.Failed)
-                        SecureStorageHelper.SetAsync(Constants.IsBiometricAuthenticate, result == BiometricAuthType.Success ? "true" : "false");
-                    MessagingCenter.Send<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata, result);
-                });
+                    var answer = DeviceServices.FingerAnswer?.Invoke(Title + ": " + Description)?.Trim().ToLowerInvariant();
+                    result = answer == "matched" ? BiometricAuthType.Success
+                        : answer == "failed" ? BiometricAuthType.Failed
+                        : answer == "cancel" ? BiometricAuthType.CancelledByUser
+                        : BiometricAuthType.Cancelled;
+                    var sent = result;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        if (sent == BiometricAuthType.Success || sent == BiometricAuthType.Failed)
+                            SecureStorageHelper.SetAsync(Constants.IsBiometricAuthenticate, sent == BiometricAuthType.Success ? "true" : "false");
+                        MessagingCenter.Send<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata, sent);
+                    });
+                }
+                while (result == BiometricAuthType.Failed);
             });
         }
 

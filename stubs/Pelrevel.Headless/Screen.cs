@@ -22,7 +22,7 @@ namespace Pelrevel.Headless
         public const string Help =
 @"Commands (targets are matched by their text, case-insensitive: exact first, else contained):
   tap <text>             tap a [button], <tappable text or image>, list row (•), tab, menu or toolbar item,
-                         or a button of the alert on top
+                         a web page's [button] or link, or a button of the alert on top
   type <field> = <text>  type into a field, named by its placeholder, name or number (type 1 = ...)
   pick <picker> = <item> choose an item (or a date yyyy-mm-dd) in a picker
   toggle <switch>        flip a switch
@@ -35,6 +35,7 @@ namespace Pelrevel.Headless
   swipe left | right     swipe the card carousel to the next / previous card
   signin <user> <password>  fill in and send the sign-in form the web page shows
   sleep | resume         the app goes to the background / comes back
+  notify <key>=<value> ...  the user opens a push notification carrying that data (notify bill-id=70012)
   show                   show the screen again
   help | quit";
 
@@ -52,6 +53,7 @@ namespace Pelrevel.Headless
             public string Kind;
             public List<string> Names;
             public Action<string> Act;
+            public bool Disabled;
         }
 
         private sealed class ListState
@@ -176,6 +178,12 @@ namespace Pelrevel.Headless
                     App.SendResume();
                     DeviceServices.CheckBiometrics();
                     break;
+                case "notify":
+                    var data = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(pair => pair.Split(new[] { '=' }, 2)).ToList();
+                    if (data.Count == 0 || data.Any(pair => pair.Length < 2))
+                        throw new ScreenError("notify <key>=<value> ...");
+                    OneSignalSDK.Xamarin.OneSignal.Default.Open(data.ToDictionary(pair => pair[0], pair => (object)pair[1]));
+                    break;
                 case "show":
                 case "":
                     break;
@@ -186,7 +194,8 @@ namespace Pelrevel.Headless
 
         private Target Find(string name, params string[] kinds)
         {
-            var candidates = targets.Where(t => kinds.Contains(t.Kind)).OrderBy(t => Array.IndexOf(kinds, t.Kind)).ToList();
+            // A disabled button gives way to an enabled one of the same name (a popup's Confirm over the page's).
+            var candidates = targets.Where(t => kinds.Contains(t.Kind)).OrderBy(t => Array.IndexOf(kinds, t.Kind)).ThenBy(t => t.Disabled).ToList();
             if (int.TryParse(name, out int number) && kinds.Length == 1 && number >= 1 && number <= candidates.Count)
                 return candidates[number - 1];
             return candidates.FirstOrDefault(t => t.Names.Any(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)))
@@ -420,6 +429,7 @@ namespace Pelrevel.Headless
                             controller.SendReleased();
                             controller.SendClicked();
                         }, buttonText);
+                        targets[targets.Count - 1].Disabled = !button.IsEnabled;
                         break;
                     case InputView input:
                         Field(input, indent);
@@ -450,14 +460,17 @@ namespace Pelrevel.Headless
                         if (busy.IsRunning)
                             Line(indent, "(busy)");
                         break;
-                    case WebView webView:
-                        var web = Web.Of(webView);
+                    case WebView _:
+                    case HybridWebView _:
+                        var web = Web.Of((View)element);
                         Line(indent, "web: " + web.Describe());
                         Add("web", arg =>
                         {
                             var words = arg.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
                             _ = web.SignIn(words[0], words[1]);
                         });
+                        foreach (var (name, tap) in web.Taps())
+                            Add("tap", () => _ = tap(), name);
                         break;
                     case Image image:
                         if (tapOwner != null && !HasText(tapOwner))
@@ -531,17 +544,18 @@ namespace Pelrevel.Headless
             {
                 if (input.IsReadOnly || !input.IsEnabled)
                     throw new ScreenError("field " + name + " is read-only");
-                Set(input, InputView.TextProperty, value);
+                // The keyboard stops at MaxLength, as the renderer's length filter does.
+                Set(input, InputView.TextProperty, value.Length > input.MaxLength ? value.Substring(0, input.MaxLength) : value);
             }, name, input.AutomationId, input.StyleId, lastLabel);
         }
 
-        /// <summary>A pull-down gesture, as the platform's pan recognizer reports it.</summary>
+        /// <summary>A pull-down gesture over the whole view, as the platform's pan recognizer reports it.</summary>
         private static void Pull(View view, PanGestureRecognizer pan)
         {
             var controller = (IPanGestureController)pan;
             controller.SendPanStarted(view, 1);
             controller.SendPan(view, 0, 60, 1);
-            controller.SendPan(view, 0, 150, 1);
+            controller.SendPan(view, 0, Math.Max(150, view.Height), 1);
             controller.SendPanCompleted(view, 1);
         }
 
@@ -623,11 +637,9 @@ namespace Pelrevel.Headless
             {
                 Add("appear", () =>
                 {
+                    // A cell tells its list itself (ItemAppearing), as the renderers' calls do.
                     foreach (var cell in appearing)
-                    {
                         cell.SendAppearing();
-                        list.SendCellAppearing(cell);
-                    }
                 });
             }
         }

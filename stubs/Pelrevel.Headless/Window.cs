@@ -80,13 +80,18 @@ namespace Pelrevel.Headless
             Dialogs.Clear();
             MessagingCenter.Unsubscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(Subscriber, Page.ActionSheetSignalName);
-            MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (page, a) => Dialogs.Add(new Dialog
+            // As Android's popup manager, only a page that still has its renderer (in the app's tree) shows an alert.
+            MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (page, a) =>
             {
-                Title = a.Title,
-                Message = a.Message,
-                Buttons = new[] { a.Accept, a.Cancel }.Where(b => b != null).ToList(),
-                Answer = answer => a.SetResult(answer != null && answer == a.Accept)
-            }));
+                if (InApp(page))
+                    Dialogs.Add(new Dialog
+                    {
+                        Title = a.Title,
+                        Message = a.Message,
+                        Buttons = new[] { a.Accept, a.Cancel }.Where(b => b != null).ToList(),
+                        Answer = answer => a.SetResult(answer != null && answer == a.Accept)
+                    });
+            });
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(Subscriber, Page.ActionSheetSignalName, (page, a) => Dialogs.Add(new Dialog
             {
                 Title = a.Title,
@@ -119,6 +124,13 @@ namespace Pelrevel.Headless
                 Show(TopPage());
             };
             Show(app.MainPage);
+        }
+
+        private static bool InApp(Element page)
+        {
+            while (page.Parent != null)
+                page = page.Parent;
+            return page == App || (page is Page modal && App?.MainPage?.Navigation.ModalStack.Contains(modal) == true);
         }
 
         /// <summary>The top modal page, else the main page.</summary>
@@ -244,6 +256,9 @@ namespace Pelrevel.Headless
                     break;
                 case WebView web:
                     Web.Attach(web);
+                    break;
+                case Pelrevel.Controls.HybridWebView hybrid:
+                    Web.Attach(hybrid);
                     break;
             }
         }

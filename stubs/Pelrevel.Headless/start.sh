@@ -1,7 +1,8 @@
 #!/bin/sh
 # Starts the server stand-in on a free loopback port, points the app at it and runs the phone stand-in;
 # the server stops when the program ends. The phone's data (database, preferences, log) stays in
-# $PELREVEL_DATA, by default ~/.local/share/pelrevel, from one run to the next.
+# $PELREVEL_DATA, by default ~/.local/share/pelrevel, from one run to the next. $PELREVEL_SERVER_ARGS goes to
+# the server (e.g. --seed FILE).
 set -e
 root=$(cd "$(dirname "$0")/../.." && pwd)
 cd "$root"
@@ -10,7 +11,7 @@ for project in stubs/SelfcareServer stubs/Pelrevel.Headless; do
 done
 port=$(python3 -c 'import socket; s=socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])')
 log="${TMPDIR:-/tmp}/pelrevel-server-$port.log"
-dotnet run --no-build --project stubs/SelfcareServer -- "$port" >"$log" 2>&1 &
+dotnet run --no-build --project stubs/SelfcareServer -- "$port" $PELREVEL_SERVER_ARGS >"$log" 2>&1 &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT INT TERM
 until curl -s -o /dev/null "http://127.0.0.1:$port/"; do

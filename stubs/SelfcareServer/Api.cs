@@ -136,9 +136,11 @@ namespace Selfcare
             Map("GET", "/usage/filters/v1", c => Json(s.Data["filters"]));
             Map("GET", "/bills/v1/{billId}/pdf", c => Bill(c) is JToken b && (bool?)b["isPdfAvailable"] == true
                 ? Results.Bytes(BillPdf(c.User, b), "application/pdf", b["id"] + ".pdf") : Results.NotFound());
-            Map("GET", "/usage/balance/v1/{serviceUid}/{balanceUid}", c =>
-                Usage(c, c.List("usage").Where(u => (string)u["serviceUid"] == c.Arg("serviceUid") && (string)u["balanceUid"] == c.Arg("balanceUid")), null));
-            Map("GET", "/usage/billed/v1/{billId}", c => Bill(c) is JToken b ? Usage(c, c.List("usage").Where(u => (string)u["billId"] == c.Arg("billId")), b) : Results.NotFound());
+            Map("GET", "/usage/balance/v1/{serviceUid}/{balanceUid}", c => c.User["services"].Where(v => (string)v["id"] == c.Arg("serviceUid")).SelectMany(Balances)
+                .FirstOrDefault(b => (string)b["uniqueId"] == c.Arg("balanceUid")) is JObject balance
+                ? Usage(c, c.List("usage").Where(u => (string)u["serviceUid"] == c.Arg("serviceUid") && (string)u["balanceUid"] == c.Arg("balanceUid")), balance["usageFromDate"], null)
+                : Results.NotFound());
+            Map("GET", "/usage/billed/v1/{billId}", c => Bill(c) is JToken b ? Usage(c, c.List("usage").Where(u => (string)u["billId"] == c.Arg("billId")), b["prevBillDate"], b["billDate"]) : Results.NotFound());
             Map("GET", "/services/gift/v1/{accessNo}", c =>
             {
                 if (Service(c.User, c.Arg("accessNo")) != null) return Code(400, 478);
@@ -149,13 +151,30 @@ namespace Selfcare
             });
             Map("GET", "/balance/transfer/v1/{accessNo}", c => R(Transferable(AnyService(s, c.Arg("accessNo")), c.AccessNo) ? Ok : Failed));
 
-            // The hosted card gateway: one order per payment page; the page's Pay button pays it only while the test switch is on.
+            // The hosted card gateway: one order per payment page. mastercard: the page's HTML, which opens the gateway's page;
+            // cybersource: the form the app signs again (keyed by its "signature") and posts to cyberSourceUrl, the page.
             IResult Order(Call c, decimal amount, string description)
             {
                 var id = NewId();
-                orders[id] = new JObject { ["user"] = c.User["username"], ["amount"] = amount, ["description"] = description, ["successIndicator"] = NewId(), ["paid"] = false };
+                var key = NewId();
+                orders[id] = new JObject { ["user"] = c.User["username"], ["amount"] = amount, ["description"] = description, ["successIndicator"] = NewId(), ["paid"] = false, ["key"] = key };
                 var page = c.Request.Scheme + "://" + c.Request.Host + "/gateway/v1/" + id;
-                return Json(new JObject { ["hostedPageHTML"] = page, ["orderId"] = id, ["successIndicator"] = orders[id]["successIndicator"], ["cyberSourceUrl"] = page + "/pay" });
+                var pd = c.User["personalDetails"];
+                var form = new Dictionary<string, string>
+                {
+                    ["reference_number"] = id, ["transaction_type"] = "sale", ["currency"] = "EUR", ["amount"] = amount.ToString("0.00", Inv), ["locale"] = "en-ie",
+                    ["access_key"] = "selfcare", ["profile_id"] = "selfcare", ["merchant_id"] = "pelrevel", ["payment_method"] = "card", ["bill_to_forename"] = (string)pd["name2"],
+                    ["bill_to_surname"] = (string)pd["name1"], ["bill_to_email"] = (string)pd["billingEmailAddress"], ["bill_to_address_line1"] = (string)pd["billingAddress"],
+                    ["bill_to_address_city"] = "", ["bill_to_address_postal_code"] = "", ["bill_to_address_state"] = "", ["bill_to_address_country"] = "IE"
+                };
+                form["signed_field_names"] = string.Join(",", form.Keys.Concat(new[] { "transaction_uuid", "signed_date_time", "signed_field_names" }));
+                form["signature"] = key;
+                return Json(new JObject
+                {
+                    ["hostedPageHTML"] = Page("Card payment", "<meta http-equiv=\"refresh\" content=\"0;url=" + page + "\"/>"), ["orderId"] = id,
+                    ["successIndicator"] = orders[id]["successIndicator"], ["cyberSourceUrl"] = page,
+                    ["signedData"] = string.Join("&", form.Select(f => f.Key + "=" + Uri.EscapeDataString(f.Value ?? "")))
+                });
             }
             bool Paid(Call c) => orders.Remove(c.B("orderId") ?? "", out var o) && (string)o["user"] == (string)c.User["username"] && (bool)o["paid"];
             Map("GET", "/boostups/hosted/v1", c => Boost(s, c.Q("tariffCode"), c.Q("tariffSx")) is JObject b ? Order(c, (decimal)b["charge"], (string)b["productName"]) : Results.NotFound());
@@ -165,11 +184,19 @@ namespace Selfcare
                     : Page("Card payment", "<p>" + System.Net.WebUtility.HtmlEncode((string)o["description"]) + ": EUR " + ((decimal)o["amount"]).ToString("0.00", Inv)
                     + "</p><form method=\"post\" action=\"/gateway/v1/" + id + "/pay\"><input id=\"pay\" type=\"submit\" value=\"Pay\"/></form><a id=\"cancel\" href=\"/gateway/v1/"
                     + id + "/canceled\">Cancel</a>"), "text/html", Encoding.UTF8) : Results.NotFound()));
+            // The signed form opens the page when it carries the HMAC-SHA256 of its signed fields ("name=value,...") under the order's key.
+            app.MapPost("/gateway/v1/{id}", async (string id, HttpRequest r) =>
+            {
+                var f = await r.ReadFormAsync();
+                var signed = Encoding.UTF8.GetBytes(string.Join(",", f["signed_field_names"].ToString().Split(',').Select(n => n + "=" + f[n])));
+                return Locked(s, () => !orders.TryGetValue(id, out var o) ? Results.NotFound()
+                    : Results.Redirect("/gateway/v1/" + id + (f["signature"] == Convert.ToBase64String(HMACSHA256.HashData(Encoding.UTF8.GetBytes((string)o["key"]), signed)) ? "" : "/error")));
+            });
+            // The gateway takes the card; billing pays the order only while the test switch is on, and says so when the app posts it.
             app.MapPost("/gateway/v1/{id}/pay", (string id) => Locked(s, () =>
             {
                 if (!orders.TryGetValue(id, out var o)) return Results.NotFound();
-                if (!s.CardPaymentsPaid) return Results.Redirect("/gateway/v1/" + id + "/error");
-                o["paid"] = true;
+                o["paid"] = s.CardPaymentsPaid;
                 return Results.Redirect("/gateway/v1/" + id + "/complete?resultIndicator=" + o["successIndicator"]);
             }));
 
@@ -288,10 +315,13 @@ namespace Selfcare
                 v["recurEnabled"] = c.B("type") == "Renew" || Flag(c.Body["value"]);
                 return R(Ok);
             });
+            // A number longer than the 15 digits a phone number can have is not kept; the rest is, and the answer is 99 (partly saved).
             Map("PUT", "/user/details/v1", c =>
             {
-                foreach (var name in new[] { "billMediaCd", "billingEmailAddress", "phoneNumber1", "phoneNumber2", "marketingConsent" }) c.User["personalDetails"][name] = c.Body[name];
-                return R(Ok);
+                var names = new[] { "billMediaCd", "billingEmailAddress", "phoneNumber1", "phoneNumber2", "marketingConsent" };
+                var kept = names.Where(name => !name.StartsWith("phone") || ((string)c.Body[name] ?? "").Length <= 15).ToList();
+                foreach (var name in kept) c.User["personalDetails"][name] = c.Body[name];
+                return R(kept.Count == names.Length ? Ok : 99);
             });
             Map("POST", "/spendcontrol/v1", c =>
             {
@@ -340,7 +370,8 @@ namespace Selfcare
                 if (action == null || values.Any(p => p.Def == null)) return R(Failed);
                 foreach (var (def, value) in values.Where(p => (string)p.Def["name"] != "{PASSWORD}"))
                 {
-                    def["currentValue"] = value;
+                    // A reference type comes as its item's key; the app shows and keeps the item's value.
+                    def["currentValue"] = def["referenceDataTypeList"]?.FirstOrDefault(r => (string)r["key"] == value)?["value"] ?? value;
                     if ((string)def["referenceDataTypeCode"] != "boolean") continue;
                     var on = ((string)s.Data["config"]["switchUIControlEnablingKeys"]).Split(',').Contains((value ?? "").ToLowerInvariant());
                     action["isSet"] = new JObject { ["intValue"] = on ? 1 : 0, ["booleanValue"] = on, ["variantType"] = 1 };
@@ -349,8 +380,11 @@ namespace Selfcare
             });
         }
 
-        /// <summary>One usage tab, filtered, sorted and paged by the app's query; 204 when nothing matches at offset 0.</summary>
-        static IResult Usage(Call c, IEnumerable<JToken> records, JToken bill)
+        /// <summary>
+        /// One usage tab, filtered, sorted and paged by the app's query; 204 when nothing matches at offset 0. The date presets
+        /// are the period: the bill's, or from the balance's usage start.
+        /// </summary>
+        static IResult Usage(Call c, IEnumerable<JToken> records, JToken from, JToken to)
         {
             var all = records.Where(u => (string)u["type"] == c.Q("type")).ToList();
             long? Date(string name, int days) => DateTime.TryParseExact(c.Q(name), "dd/MM/yyyy", Inv, DateTimeStyles.AssumeUniversal, out var d)
@@ -383,12 +417,12 @@ namespace Selfcare
                 ["filterOptions"] = new JObject
                 {
                     ["origins"] = new JArray(all.Select(u => (string)u["origin"]).Distinct()), ["roamingLocations"] = new JArray(all.Where(Roaming).Select(u => (string)u["country"]).Distinct()),
-                    ["startDatePreset"] = bill?["prevBillDate"], ["endDatePreset"] = bill?["billDate"], ["inactiveFilters"] = all.Any(Roaming) ? new JArray() : new JArray("Location")
+                    ["startDatePreset"] = from, ["endDatePreset"] = to, ["inactiveFilters"] = all.Any(Roaming) ? new JArray() : new JArray("Location")
                 },
                 ["usageRecords"] = new JArray(page.Select(u => new JObject
                 {
                     ["usageDateTime"] = DateTimeOffset.FromUnixTimeMilliseconds((long)u["dateTime"]).UtcDateTime.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'"), ["description"] = u["description"],
-                    ["formattedAmount"] = Amount(u), ["formattedCharge"] = Money(c.User, Num(u, "charge")), ["balanceType"] = u["balanceType"],
+                    ["formattedAmount"] = Amount(u), ["formattedCharge"] = Money(c.User, Num(u, "charge")), ["balanceType"] = u["type"],
                     ["origin"] = u["origin"], ["destination"] = u["destination"], ["fullCountry"] = u["fullCountry"]
                 }))
             });
@@ -420,7 +454,7 @@ namespace Selfcare
 
         /// <summary>
         /// Fills in what the seed leaves implicit: lists, boost-ups named by tariff code, currency fields, each mobile service's
-        /// network settings, and each usage record's service, origin and balance name.
+        /// network settings, each balance's usage start, and each usage record's service and origin.
         /// </summary>
         static void Prepare(JObject data)
         {
@@ -429,6 +463,11 @@ namespace Selfcare
             {
                 foreach (var name in new[] { "services", "bills", "payments", "issues", "usage" }) user[name] ??= new JArray();
                 user["packages"] ??= new JObject();
+                foreach (var p in user["packages"].SelectTokens("$..products[*]"))
+                {
+                    p["charges"] ??= new JArray();
+                    p["compGroupsForLinkedProducts"] ??= new JArray();
+                }
                 user["networkServices"] = new JObject();
                 var pd = user["personalDetails"];
                 foreach (var v in user["services"])
@@ -442,6 +481,7 @@ namespace Selfcare
                         b["availableBoostUps"] = Boosts(b["availableBoostUps"]);
                         if ((string)b["unitSystemCd"] == "MONEY") b["currencySymbol"] ??= pd["currencySymbol"];
                         b["currencySymbolBefore"] ??= pd["currencySymbolBefore"];
+                        b["usageFromDate"] ??= v["costingStartDate"];
                     }
                     if ((string)v["code"] == "GM") user["networkServices"][(string)v["accessNo"]] = data["networkServices"].DeepClone();
                 }
@@ -450,7 +490,6 @@ namespace Selfcare
                     var v = user["services"].First(x => Balances(x).Any(b => (string)b["uniqueId"] == (string)u["balanceUid"]));
                     u["serviceUid"] = v["id"];
                     u["origin"] = v["accessNo"];
-                    u["balanceType"] = Balances(v).First(b => (string)b["uniqueId"] == (string)u["balanceUid"])["balanceDescription"];
                 }
             }
         }

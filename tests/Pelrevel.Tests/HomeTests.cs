@@ -12,6 +12,7 @@ namespace Pelrevel.Tests
             Assert.Contains("Aoife Byrne", overview);
             Assert.Contains("Home broadband", Do("tap Services"));
             Assert.Contains("€81.20", Do("tap Bills"));
+            Assert.Contains("€38.50", Do("tap Payments"));
         }
     }
 }

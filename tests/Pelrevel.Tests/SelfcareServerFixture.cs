@@ -33,13 +33,18 @@ namespace Pelrevel.Tests
             DatabaseLayer.TruncateAllTables();
         }
 
-        protected void StartServer(int tokenLifetime = 300)
+        /// <summary>Starts the server on <paramref name="port"/> (0: a free one), from <paramref name="seed"/> when given.</summary>
+        protected void StartServer(int tokenLifetime = 300, int port = 0, string seed = null)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            server = Selfcare.SelfcareServer.Start(port, "--token-lifetime", tokenLifetime.ToString());
+            if (port == 0)
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+            }
+            var args = new[] { "--token-lifetime", tokenLifetime.ToString() };
+            server = Selfcare.SelfcareServer.Start(port, seed == null ? args : args.Concat(new[] { "--seed", seed }).ToArray());
             url = "http://127.0.0.1:" + port;
             Environment.SetEnvironmentVariable("PELREVEL_BASE_SERVER_URL", url);
             Environment.SetEnvironmentVariable("PELREVEL_SELF_SERVICE_URL", url);

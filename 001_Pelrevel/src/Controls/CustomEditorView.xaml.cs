@@ -28,6 +28,7 @@ namespace Pelrevel.Controls
             returnType: typeof(string),
             declaringType: typeof(CustomEditorView),
             defaultValue: string.Empty,
+            defaultBindingMode: BindingMode.TwoWay,
             propertyChanged: OnTextPropertyChanged);
 
         public static readonly BindableProperty IsEditorEnabledProperty = BindableProperty.Create(
@@ -170,8 +171,8 @@ namespace Pelrevel.Controls
         }
 
         /// <summary>
-        /// This pushes the value straight into the editor. The editor's own binding uses OneWay
-        /// mode, so typing in the editor never writes back to EditorText.
+        /// This pushes the value straight into the editor. The editor's own binding is TwoWay, so
+        /// typing in the editor writes back to EditorText and on to the page's binding.
         /// </summary>
         public static void OnTextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {

@@ -53,7 +53,7 @@ namespace Pelrevel.Controls
                             }
                             else
                             {
-                                DependencyService.Get<IDisplayMessage>().ShowToastMessage(ResX.AppResources.Passworddonotmatch, pelrevel.mobile.Message.MessageType.Info);
+                                DependencyService.Get<IDisplayMessage>().ShowToastMessage(ResX.AppResources.PleaseFillValidPassword, pelrevel.mobile.Message.MessageType.Info);
                             }
                         }
                         else

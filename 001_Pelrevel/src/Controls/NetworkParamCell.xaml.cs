@@ -118,15 +118,16 @@ namespace Pelrevel.Controls
                         // becomes On, and On becomes Off because nothing follows it and
                         // DefaultIfEmpty supplies item 0. A value missing from the list also
                         // yields item 0.
+                        string previous = action.CurrentValue;
                         string ss = action.ReferenceDataTypeList.SkipWhile(x => x.Value != action.CurrentValue).Skip(1).DefaultIfEmpty(action.ReferenceDataTypeList[0]).FirstOrDefault().Value;
                         action.CurrentValue = ss;
 
                         // Any non-zero result from the update counts as failure.
                         if (this.network.UpdateNeworkSetting(node) != 0)
                         {
-                            // On failure the switch is flipped back. CurrentValue keeps the
-                            // advanced value.
-                            action.IsTrue = !e.Value;
+                            // On failure the value goes back, and with it the switch (the value
+                            // sets IsTrue), so flipping it back does not send the change again.
+                            action.CurrentValue = previous;
                         }
                     }
                 }

@@ -88,7 +88,7 @@ namespace Pelrevel.ViewModels
 
             // The donor's loyalty balance is stored in preferences as a string.
             Preferences.Set(Constants.LoyaltyPointsTotal, AccountsLoyaltyPoints.ToString());
-            Credit = (decimal)_donorService.CreditBalanceTotal;
+            Credit = _donorService.CreditBalanceTotal ?? 0;
             FormattedCredit = Helper.FormatAmount(Credit, donorService.CurrencySymbol, donorService.CurrencySymbolBefore);
             if (FormattedCredit == null)
             {

@@ -131,9 +131,12 @@ namespace Pelrevel.ViewModels
         {
             IsBusy = true;
             DependencyService.Get<IBiometricAuthentication>().Authenticate(AppResources.BiometricPromptLoginTitle, AppResources.BiometricPromptLoginDesc, AppResources.BiometricCancelButtonTextLogin);
-            // This handler is never unsubscribed, so it stays registered after any result.
+            // Only a failed finger leaves the prompt, and this handler, in place; any other result ends
+            // this page's sign-in, so a later page's prompt is not answered here too.
             MessagingCenter.Subscribe<object, BiometricAuthType>(this,  Constants.BiometricAuthPassdata, async (sender1, args) =>
            {
+               if (args != BiometricAuthType.Failed)
+                   MessagingCenter.Unsubscribe<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata);
                switch (args)
                {
                    case BiometricAuthType.Success:

@@ -498,11 +498,12 @@ namespace Pelrevel.ViewModels
         /// <returns></returns>
         private async Task SuccessfulIssueModified()
         {
+            // This is read before RefreshIssue rebuilds the buttons, so it still describes the
+            // issue as it was when the request was sent.
+            var message = ReopenIssueButtonVisible ? ResX.AppResources.IssueReopened : ResX.AppResources.IssueResponded;
             Device.BeginInvokeOnMainThread(() =>
            {
-               // This is read before RefreshIssue rebuilds the buttons, so it still describes the
-               // issue as it was when the request was sent.
-               DependencyService.Get<IDisplayMessage>().ShowToastMessage(ReopenIssueButtonVisible? ResX.AppResources.IssueReopened: ResX.AppResources.IssueResponded, MessageType.Success);
+               DependencyService.Get<IDisplayMessage>().ShowToastMessage(message, MessageType.Success);
            });
 
             await RefreshIssue();
@@ -514,8 +515,8 @@ namespace Pelrevel.ViewModels
         /// <returns></returns>
         private async Task RefreshIssue()
         {
-            // The lookup uses the issue's current open state along with its Id.
-            var issueResult = BusinessManager.GetIssues(Issue.Open, null, Issue.Id);
+            // A reply or a reopen leaves the issue open, so it is looked up among the open ones.
+            var issueResult = BusinessManager.GetIssues(true, null, Issue.Id);
             // A null result is treated as being offline, and the issue on screen is left
             // unchanged.
             if (issueResult == null)

@@ -374,10 +374,12 @@ namespace Pelrevel.ViewModels
                 {
 
                     string serviceDescription = "";
+                    // On the account's page each issue finds its own service; Service is the service page's.
+                    ServiceItem issueService = IsService ? Service : null;
                     //stop issues page stafing with the same as service page
-                    if (Service != null)
+                    if (issueService != null)
                     {
-                        serviceDescription = Service.ServiceType;
+                        serviceDescription = issueService.ServiceType;
                     }
                     else
                     {
@@ -386,18 +388,17 @@ namespace Pelrevel.ViewModels
                             foreach (ServiceItem item in AllServices)
                             {
                                 // The match is made on the string form of EquipUid. If several
-                                // services match, the last one wins, and it is also stored in
-                                // Service.
+                                // services match, the last one wins.
                                 if(issue.RelatedId == item.EquipUid.ToString())
                                 {
-                                    Service = item;
+                                    issueService = item;
                                     serviceDescription = item.ServiceType;
                                 }
                             }
                         }
                     }
                     //set up issue header for each issue
-                    tabitem.Items.Add(new IssueHeaderViewModel(navigationRef,issue, Service, MaxReplyLength) { ServiceDescription = serviceDescription });
+                    tabitem.Items.Add(new IssueHeaderViewModel(navigationRef,issue, issueService, MaxReplyLength) { ServiceDescription = serviceDescription });
 
 
                     // A last reply is shown only when there is more than one reply. Its full text
@@ -411,7 +412,7 @@ namespace Pelrevel.ViewModels
                     }
 
                     //set up the description and status of issue
-                    tabitem.Items.Add(new IssueBodyViewModel(navigationRef, issue, Service, MaxReplyLength)
+                    tabitem.Items.Add(new IssueBodyViewModel(navigationRef, issue, issueService, MaxReplyLength)
                     {
                         IssueDescription = issue.IssueDescription.Replace("\n", ""),
                         ShowReply = issue.AllowActions && issue.Replies.Count > 1,
@@ -426,7 +427,7 @@ namespace Pelrevel.ViewModels
                         {
                             Text = AppResources.ReopenIssue,
                             Command = new Command((object IssueItem) => {
-                                navigationRef.PushAsync(new IssueChatPage(issue, Service, MaxReplyLength));
+                                navigationRef.PushAsync(new IssueChatPage(issue, issueService, MaxReplyLength));
                             })
                         });
                     }

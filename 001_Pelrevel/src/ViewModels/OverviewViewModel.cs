@@ -543,7 +543,15 @@ namespace Pelrevel.ViewModels
         public ICommand RefreshCommand => new Command(async () =>
         {
             IsRefreshing = true;
-            await FetchAllData();
+            try
+            {
+                await FetchAllData();
+            }
+            catch (ApiCallFailedException)
+            {
+                // Nothing stored and no answer: the page stops being busy.
+                IsBusy = false;
+            }
             IsRefreshing = false;
         });
 

@@ -224,15 +224,15 @@ namespace Pelrevel.ViewModels
                 }
                 SelectedIssueType = IssueTypes[0];
             }
-            // Access numbers are appended after any account option, so IssueIdentifiers[0] is the
-            // account entry at account level and the first service otherwise.
+            // Access numbers are appended after any account option. The account entry is chosen at
+            // account level, the service the page was opened from at service level.
             if (AllServices.Count != 0)
             {
                 foreach (ServiceItem item in AllServices)
                 {
                     IssueIdentifiers.Add(item.AccessNo);
                 }
-                SelectedIssueIdentifier = IssueIdentifiers[0];
+                SelectedIssueIdentifier = service?.AccessNo ?? IssueIdentifiers[0];
             }
             await Task.Run(() => { return Details = BusinessManager.GetPersonalDetails(); });
             // Runs after the awaited fetch, so Details is already set when PhoneNumber1 is read.

@@ -164,7 +164,8 @@ namespace Pelrevel.ViewModels
 
 		/// <summary>
 		/// Runs on a worker thread. The busy overlay is skipped during pull-to-refresh, which has
-		/// its own indicator.
+		/// its own indicator. A load starts again from the first range, so the services are fetched
+		/// again (after a top-up, on resume).
 		/// </summary>
 		public async Task FetchAllData()
 		{
@@ -175,6 +176,7 @@ namespace Pelrevel.ViewModels
 				{
 					IsBusy = true;
 				}
+				App.ResetServiceListOffset();
 				SetupServices();
 				IsBusy = false;
 			});

@@ -142,7 +142,7 @@ namespace Pelrevel.ViewModels
                     }
                     else if (this.BalanceTypeValue.Equals("MONEY") || this.BalanceTypeValue.Equals("DATAVOLUME"))
                     {
-                        // MONEY and DATAVOLUME keep two decimals, for example 12.345 becomes 12.35
+                        // MONEY and DATAVOLUME keep two decimals, for example 12.346 becomes 12.35
                         // and 12.344 becomes 12.34.
                         transferValue = Math.Round(Convert.ToDouble(value),2);
                     }

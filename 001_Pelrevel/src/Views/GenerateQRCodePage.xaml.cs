@@ -11,6 +11,7 @@ namespace Pelrevel.Views
         {
             // Builds the XAML layout; lblAccountNumber stays null until this call returns.
             InitializeComponent();
+            lblAccountNumber.Text = QRValue;
         }
     }
 }

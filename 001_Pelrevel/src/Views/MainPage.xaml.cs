@@ -89,6 +89,8 @@ namespace Pelrevel.Views
                 && IsOn(CoreSettings.Current.FuncSwitchBiometricOnOff))
             {
                 SecureStorageHelper.SetAsync(Constants.IsUserLoggedOut, "true");
+                // The fingerprint page then asks for the finger, without its offer to turn it on.
+                SecureStorageHelper.SetAsync(Constants.FirstTimeLogin, "false");
                 App.GoToBiometricPage();
             }
             else if (LoginManager.keyCloackAuthEnabled)

@@ -136,6 +136,7 @@ namespace Pelrevel.Views
                 if (tapped)
                 {
                     PopWalkthroughPage();
+                    Navigation.PopModalAsync();
                 }
             }
         }

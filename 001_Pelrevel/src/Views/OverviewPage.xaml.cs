@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using pelrevel.mobile;
 using pelrevel.mobile.BusinessLayer;
 using pelrevel.mobile.BusinessLayer.Model;
 using Pelrevel.Controls;
@@ -49,7 +50,15 @@ namespace Pelrevel.Views
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            await _viewModel.DoOnFirstAppearanceAsync(LoadAsync);
+            try
+            {
+                await _viewModel.DoOnFirstAppearanceAsync(LoadAsync);
+            }
+            catch (ApiCallFailedException)
+            {
+                // Nothing stored and no answer: the page stops being busy and loads again when it next appears.
+                _viewModel.IsBusy = false;
+            }
         }
 
         private async Task LoadAsync()

@@ -56,9 +56,20 @@ namespace Pelrevel.Services.Notifications
             }
         }
 
+        /// <summary>
+        /// The latest App's callback: an App made again (a new activity) takes the place of the last one.
+        /// </summary>
+        static NotificationOpened opened;
+
         public void Init(NotificationOpened notificationOpened)
         {
             Logger.Info("PelrevelApp", "OneSignal - Initialise");
+            // The SDK does not tell whether the app was already in front; App decides by its own state.
+            if (opened == null)
+            {
+                OneSignal.Default.NotificationOpened += result => opened(false, result.notification.additionalData);
+            }
+            opened = notificationOpened;
             var strGuid = CoreSettings.Current.OneSignalSecret;
 
             if (Guid.TryParse(strGuid, out var guid))

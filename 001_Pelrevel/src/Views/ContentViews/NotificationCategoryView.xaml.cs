@@ -18,5 +18,16 @@ namespace Pelrevel.Views.ContentViews
             // Must run first: XAML builds the child views and their bindings.
             InitializeComponent();
         }
+
+        /// <summary>
+        /// A flip of the switch itself does what a tap on the row does, so the choice is saved.
+        /// </summary>
+        void OnSwitchToggled(object sender, ToggledEventArgs e)
+        {
+            if (BindingContext is NotificationCategoryViewModel category && category.IsToggled != e.Value)
+            {
+                category.CategoryClickCommand.Execute(category);
+            }
+        }
     }
 }

@@ -1,5 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Pelrevel.ViewModels;
 
 namespace Pelrevel.Views.ContentViews
 {
@@ -12,6 +13,17 @@ namespace Pelrevel.Views.ContentViews
         public NotificationHeaderView ()
         {
             InitializeComponent ();
+        }
+
+        /// <summary>
+        /// A flip of the switch itself does what a tap on the row does, so the choice is saved.
+        /// </summary>
+        void OnSwitchToggled(object sender, ToggledEventArgs e)
+        {
+            if (BindingContext is NotificationItemViewModel item && item.IsToggled != e.Value)
+            {
+                item.HeaderClickCommand.Execute(item);
+            }
         }
     }
 }

@@ -504,10 +504,18 @@ namespace pelrevel.mobile.BusinessLayer
 
             var jwtPayload = new FormUrlEncodedContent(jwtPayloadEntries);
             Helper.GenerateAPILog("Post", HttpType.Request, $"{CoreSettings.Current.KeycloakBaseUrl}{KeycloakLogOutEndPoint}{jwtPayload}", string.Empty);
-            var result = httpClient.PostAsync(CoreSettings.Current.KeycloakBaseUrl + KeycloakLogOutEndPoint, jwtPayload).Result;
+            HttpResponseMessage result = null;
+            try
+            {
+                result = httpClient.PostAsync(CoreSettings.Current.KeycloakBaseUrl + KeycloakLogOutEndPoint, jwtPayload).Result;
+            }
+            catch (AggregateException)
+            {
+                // No answer: the sign-out failed, and the data is cleared below all the same.
+            }
             Helper.GenerateAPILog("Post", HttpType.Response, $"{CoreSettings.Current.KeycloakBaseUrl}/logout: {result}", CoreSettings.Current.KeycloakBaseUrl + KeycloakLogOutEndPoint);
 
-            if (result.IsSuccessStatusCode)
+            if (result != null && result.IsSuccessStatusCode)
             {
                 LoginManager.FailuerTokenCount = 0;
                 if (SecureStorageHelper.GetAsString(Constants.OfflineToken) != null)
