@@ -147,10 +147,11 @@ namespace Pelrevel.Tests
         }
 
         [Fact]
-        public void APrepayAccountHasNoBillsTab()
+        public void APrepayAccountHasNoBillsTabAndItsOnlyServiceIsListed()
         {
             var overview = SignIn(Ciaran, CiaranPassword);
             Assert.Contains("tabs: [Overview]  Payments  Services", overview);
+            Assert.Contains("Credit | €15.50 left", Do("tap Services"));
         }
 
         [Fact]
