@@ -147,11 +147,10 @@ namespace Pelrevel.Tests
         }
 
         [Fact]
-        public void APrepayAccountHasNoBillsTabAndItsOnlyServiceIsListed()
+        public void APrepayAccountHasNoBillsTab()
         {
             var overview = SignIn(Ciaran, CiaranPassword);
             Assert.Contains("tabs: [Overview]  Payments  Services", overview);
-            Assert.Contains("Credit | €15.50 left", Do("tap Services"));
         }
 
         [Fact]

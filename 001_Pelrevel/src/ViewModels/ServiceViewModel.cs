@@ -313,7 +313,7 @@ namespace Pelrevel.ViewModels
 				// With 10 services, offset 0 and limit 5, the else branch takes GetRange(0, 10).
 				// Once LoadServices raises count to 1, offset becomes 5 and the range is
 				// GetRange(5, 5).
-				if (Constants.offset < allServices.Count)
+				if (Constants.offset != allServices.Count - 1 && Constants.offset < allServices.Count)
 				{
 					if ((Constants.offset + Constants.limit) > allServices.Count)
 					{
