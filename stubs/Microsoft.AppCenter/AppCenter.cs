@@ -18,6 +18,11 @@ namespace Microsoft.AppCenter.Analytics
 {
     public static class Analytics
     {
+        /// <summary>Writes the event to the trace log; nothing is sent.</summary>
+        public static void TrackEvent(string name, IDictionary<string, string> properties = null)
+        {
+            System.Diagnostics.Trace.TraceInformation("Analytics: " + name + (properties == null ? "" : " " + string.Join(", ", properties)));
+        }
     }
 }
 

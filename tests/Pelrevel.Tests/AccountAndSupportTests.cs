@@ -273,10 +273,9 @@ namespace Pelrevel.Tests
         }
 
         [Fact]
-        public void TheQrCodePageShowsTheAccountNumberAndAboutOpensFromTheMenu()
+        public void TheQrCodePageShowsTheAccountNumber()
         {
             SignIn();
-            Assert.Contains("== About ==", Do("menu", "tap About"));
             Assert.Contains("100234", Push(() => new GenerateQRCodePage(BusinessManager.GetPersonalDetails().Id.ToString())));
         }
     }

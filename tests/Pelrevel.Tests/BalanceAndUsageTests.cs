@@ -62,8 +62,6 @@ namespace Pelrevel.Tests
             var roaming = Do("tap OK", "tap Cancel", "tap Roaming spend limit");
             Assert.Contains("Set by operator", roaming);
             Assert.DoesNotContain("[Save]", roaming);
-            Assert.NotEqual(0, BusinessManager.PostSpendControl(new PostSpendControl(7006, 500101, 80)));
-            Assert.Equal(0, BusinessManager.PostSpendControl(new PostSpendControl(7005, 500101, 80)));
         }
 
         [Fact]

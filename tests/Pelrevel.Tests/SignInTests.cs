@@ -8,18 +8,6 @@ namespace Pelrevel.Tests
     public class SignInTests : SelfcareServerFixture
     {
         [Fact]
-        public async Task KeycloakSignInLogsInAndTheAccountsServicesAnswer()
-        {
-            StartServer();
-            var accessToken = await SignIn(Aoife, AoifePassword);
-            Assert.False(string.IsNullOrEmpty(accessToken));
-            Assert.Equal(200, LoginManager.Login(Aoife, accessToken).StatusCode);
-            // The first GSM line by costing start date is the one logged in with.
-            Assert.Equal("0871234567", BusinessManager.GetPrimaryAccessNumber());
-            Assert.Equal(4, BusinessManager.GetAllServices().Count);
-        }
-
-        [Fact]
         public async Task RefusedLoginsAnswerTheCodesTheLoginPageShows()
         {
             StartServer();

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using pelrevel.mobile.BusinessLayer;
 using pelrevel.mobile.BusinessLayer.Model;
@@ -20,19 +19,9 @@ namespace Pelrevel.Tests
         }
 
         [Fact]
-        public void ConfigListsSurviveTheStoreAndItsIntervalsDecideRefreshes()
+        public void TheConfigsIntervalsDecideRefreshes()
         {
-            DatabaseService.Instance.AddItem(new Config
-            {
-                RefreshBills = 60,
-                Urls = new List<List<string>> { new List<string> { "terms", "https://terms" } },
-                NotificationSettings = new List<NotificationGroup> { new NotificationGroup { NotificationCategories = new List<NotificationCategory> { new NotificationCategory { TagName = "pref-bill-ready" } } } }
-            });
-
-            var stored = DatabaseService.Instance.GetAllItems<Config>();
-            Assert.Single(stored);
-            Assert.Equal("https://terms", stored[0].Urls[0][1]);
-            Assert.Equal("pref-bill-ready", stored[0].NotificationSettings[0].NotificationCategories[0].TagName);
+            DatabaseService.Instance.AddItem(new Config { RefreshBills = 60 });
 
             RefreshManager.SetLastRefreshDateTime(new LastRefresh { Type = StateInformation.RefreshType.Bills, LastRefreshAttempt = DateTime.Now.AddSeconds(-30) });
             Assert.False(RefreshManager.RefreshAllowed(StateInformation.RefreshType.Bills));

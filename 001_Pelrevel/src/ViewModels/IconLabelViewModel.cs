@@ -37,7 +37,7 @@ namespace Pelrevel.ViewModels
         }
 
         /// <summary>
-        /// The _iconColor field it uses must be declared in another part of this partial class.
+        /// Kept in the _iconColor field declared above.
         /// </summary>
         public Color IconColor
         {

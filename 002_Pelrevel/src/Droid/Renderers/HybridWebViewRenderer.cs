@@ -3,6 +3,7 @@ using Android.Content;
 using Android.Webkit;
 using pelrevel.mobile.BusinessLayer;
 using Pelrevel.Controls;
+using Pelrevel.Helpers;
 using Pelrevel.Droid.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -106,7 +107,7 @@ namespace Pelrevel.Droid.Renderers
         {
             base.OnPageStarted(view, url, favicon);
             _renderer.WebViewNavigating(url);
-            if (url.Contains("/canceled") || url.Contains("/error"))
+            if (url.Contains(Constants.TransactionCancelled) || url.Contains(Constants.TransactionError))
             {
                 _renderer.ShouldOverrideUrlLoading();
             }
