@@ -274,6 +274,18 @@ namespace Selfcare
             Map("POST", "/boostups/hosted/v1", c => Hosted(c, Service(c.User, c.B("accessNo"))));
             Map("POST", "/boostups/hosted/gift/v1", c => Hosted(c, AnyService(s, c.B("accessNo"))));
 
+            // Bill payments, by the stored card or a paid gateway order: the amount owed goes down and the payment is listed first.
+            IResult BillPayment(Call c, bool paid, decimal amount)
+            {
+                if (!paid) return R(Declined);
+                c.User["personalDetails"]["currentBalance"] = Num(c.User["personalDetails"], "currentBalance") - amount;
+                c.List("payments").Insert(0, new JObject { ["transDt"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), ["transAmount"] = amount, ["payCode"] = "CARD" });
+                return R(Ok);
+            }
+            Map("POST", "/payments/v1", c => BillPayment(c, s.CardPaymentsPaid, Num(c.Body, "transAmount")));
+            Map("POST", "/payments/hosted/v1/{orderId}", c => BillPayment(c, orders.Remove(c.Arg("orderId"), out var o) && (string)o["user"] == (string)c.User["username"]
+                && (bool)o["paid"], (decimal?)o?["amount"] ?? 0));
+
             Map("POST", "/balance/transfer/v1", c =>
             {
                 var source = Service(c.User, c.B("sourceAccessNo") ?? c.AccessNo);

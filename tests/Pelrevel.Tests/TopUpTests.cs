@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Pelrevel.Tests
 {
-    /// <summary>Top-ups and boosters on the own line, the hosted card page, gifting and balance transfer.</summary>
+    /// <summary>Top-ups and boosters on the own line, the hosted card page, gifting, balance transfer and bill payments.</summary>
     public class TopUpTests : AppFixture
     {
         /// <summary>Opens a page on the Overview tab, as the code behind a switch that is Off would.</summary>
@@ -132,6 +132,31 @@ namespace Pelrevel.Tests
             Assert.Contains("toast: Your balance has been transferred.", Do("tap Confirm"));
             Do("menu", "tap Log out", "tap Log in", "signin " + Aoife + " " + AoifePassword, "tap Skip");
             Assert.Contains("Credit | €18.55 left", Do("tap Services"));
+        }
+
+        [Fact]
+        public void BillPaymentStartsAtTheAmountOwedIsDeclinedUntilBillingTakesCardsThenClearsIt()
+        {
+            SignIn();
+            Push((overview, nav) => new MakePaymentPage());
+            Assert.Contains("field Enter amount: '86.40'", Screen.Show());
+            Assert.Contains("The payment will be taken from Card: ****4242.", Do("tap Pay now"));
+            Assert.Contains("toast: Payment failed", Do("tap Confirm"));
+            SetCardPaymentsPaid();
+            Assert.Contains("toast: Payment successful", Do("tap Pay now", "tap Confirm"));
+            var payments = Do("tap Payments");
+            Assert.Contains("Nothing outstanding", payments);
+            Assert.Matches("• Paid on \\| .+ \\| €86.40", payments);
+        }
+
+        [Fact]
+        public void BillPaymentRefusesAnAmountThatIsNotANumberAndWarnsOfPayingMoreThanIsOwed()
+        {
+            SignIn();
+            Push((overview, nav) => new MakePaymentPage());
+            Assert.Contains("toast: Please enter a valid payment amount.", Do("type Enter amount = ", "tap Pay now"));
+            Assert.Contains("toast: Please enter a valid payment amount.", Do("type Enter amount = abc", "tap Pay now"));
+            Assert.Contains("You are paying more than the amount due. The payment", Do("type Enter amount = 100", "tap Pay now"));
         }
 
         private static BalanceItem BalanceOf(string description) =>

@@ -182,6 +182,8 @@ namespace Pelrevel.ViewModels
             }
         }
 
+        public ICommand PaymentButtonCommand => new Command(() => _navigation.PushAsync(new MakePaymentPage()));
+
         public bool GiftingVisible
         {
             get => giftingVisible;

@@ -72,6 +72,8 @@ namespace Pelrevel.ViewModels
             }
         }
 
+        public ICommand PaymentButtonCommand { get; }
+
         public bool PaymentsBalanceVisisbility
         {
             get { return _paymentsBalanceVisisbility; }
@@ -117,9 +119,10 @@ namespace Pelrevel.ViewModels
             }
         }
 
-        public PaymentViewModel()
+        public PaymentViewModel(INavigation navigation)
         {
             ButtonText = ResX.AppResources.PayNow;
+            PaymentButtonCommand = new Command(() => navigation.PushAsync(new Views.MakePaymentPage()));
         }
 
         public async Task FetchAllData()

@@ -16,7 +16,7 @@ namespace Pelrevel.Views
         public PaymentsPage()
         {
             InitializeComponent();
-            _viewModel = new PaymentViewModel();
+            _viewModel = new PaymentViewModel(Navigation);
             BindingContext = _viewModel;
         }
 

@@ -283,6 +283,18 @@ namespace pelrevel.mobile.BusinessLayer
         public static HostedPaymentWrapper GetHostedPaymentDetails(decimal amount, string description) =>
             Call<HostedPaymentWrapper>("/payments/hosted/v1?amount=" + Esc(amount) + "&description=" + Esc(description), extendedTimeout: true);
 
+        /// <summary>
+        /// A bill payment by the stored card; the payments and the amount owed are read afresh after it.
+        /// </summary>
+        public static int PostPayment(decimal transAmount) =>
+            Post("/payments/v1", new PostPayment(transAmount), changes: new[] { RefreshType.Payments, RefreshType.UserDetails });
+
+        /// <summary>
+        /// A bill payment made on the hosted page of the gateway order orderId.
+        /// </summary>
+        public static int PostHostedPayment(string orderId, decimal transAmount) =>
+            Post("/payments/hosted/v1/" + Esc(orderId), new PostPayment(transAmount), extendedTimeout: true, changes: new[] { RefreshType.Payments, RefreshType.UserDetails });
+
         // ---- boost-ups ----
 
         public static int PostBoostUp(string tariffCode, string tariffSx, string tariffVersion, string accessNo, bool byCredit, bool byLoyaltyPoints, string byInvoice, string productPrepaidYN) =>
