@@ -479,6 +479,8 @@ namespace Pelrevel.Headless
                             Tappable(System.IO.Path.GetFileNameWithoutExtension(file));
                             Line(indent, "<" + System.IO.Path.GetFileNameWithoutExtension(file) + ">");
                         }
+                        else if (image.Source is StreamImageSource)
+                            Line(indent, "(image)");
                         break;
                     case ListView list:
                         if (list.HeaderElement != null)

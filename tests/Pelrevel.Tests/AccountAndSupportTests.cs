@@ -1,10 +1,13 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using OneSignalSDK.Xamarin;
 using pelrevel.mobile.BusinessLayer;
 using Pelrevel.Headless;
 using Pelrevel.ViewModels;
 using Pelrevel.Views;
+using QRCoder;
 using Xamarin.Forms;
 using Xunit;
 
@@ -273,11 +276,17 @@ namespace Pelrevel.Tests
         }
 
         [Fact]
-        public void TheQrCodePageShowsTheAccountNumberAndAboutOpensFromTheMenu()
+        public void TheQrCodePageShowsTheAccountNumbersCodeAndAboutTheVersion()
         {
             SignIn();
-            Assert.Contains("== About ==", Do("menu", "tap About"));
-            Assert.Contains("100234", Push(() => new GenerateQRCodePage(BusinessManager.GetPersonalDetails().Id.ToString())));
+            Assert.Contains("Version\n22.2.0.13 (22.2.0.13)", Do("menu", "tap About"));
+            var page = Push(() => new GenerateQRCodePage(BusinessManager.GetPersonalDetails().Id.ToString()));
+            Assert.Contains("100234\n(image)", page);
+            var png = new MemoryStream();
+            HeadlessPlatform.Ui.Get(() => ((StreamImageSource)((IElementController)HeadlessWindow.Chain(HeadlessWindow.TopPage()).Last())
+                .Descendants().OfType<Image>().Single().Source).Stream(CancellationToken.None).Result).CopyTo(png);
+            Assert.Equal(new PngByteQRCode(QRCodeGenerator.GenerateQrCode("100234", QRCodeGenerator.ECCLevel.Q)).GetGraphic(20), png.ToArray());
+            Assert.Contains("The QR code could not be generated.", Push(() => new GenerateQRCodePage(new string('9', 8000))));
         }
     }
 }

@@ -11,6 +11,7 @@ namespace Pelrevel.Views
         public AboutPage()
         {
             InitializeComponent();
+            lblVersion.Text = DependencyService.Get<VersionManager>().GetVersionName() + " (" + CoreSettings.Current.ReleaseNumber + ")";
         }
     }
 }
