@@ -7,6 +7,7 @@ using Xamarin.Forms.Platform.Android;
 using Pelrevel.Droid.Renderers;
 using Pelrevel.Controls;
 
+[assembly: ExportRenderer(typeof(ClippableContentView), typeof(ClippableContentViewRenderer))]
 namespace Pelrevel.Droid.Renderers
 {
 	/// <summary>

@@ -6,6 +6,8 @@ using Pelrevel.Droid.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(TemplateCustomTableView), typeof(TemplateCustomTableViewRenderer))]
+
 namespace Pelrevel.Droid.Renderers
 {
     /// <summary>

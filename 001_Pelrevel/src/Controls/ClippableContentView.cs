@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Pelrevel.Controls
+{
+    /// <summary>
+    /// Empty subclass of ContentView that the Android head's ClippableContentViewRenderer is registered for.
+    /// </summary>
+    public class ClippableContentView : ContentView
+    {
+    }
+}
