@@ -134,7 +134,7 @@ namespace Pelrevel.Tests
         public void TheSideMenuOpensItsPagesAndTheWalkthrough()
         {
             SignIn();
-            Assert.Contains("== About ==", Do("menu", "tap About"));
+            Assert.Contains("== About ==  (back)\nVersion\n22.2.0.13 (22.2.0.13)", Do("menu", "tap About"));
             Assert.Contains("aoife.byrne@example.com", Do("back", "menu", "tap Account details"));
             Assert.Contains("When a bill is ready or due", Do("back", "menu", "tap Notification settings"));
 
