@@ -336,6 +336,7 @@ namespace Pelrevel
         {
             Constants.count = 0;
             Constants.offset = 0;
+            Constants.limit = 5;
         }
 
         protected override void OnStart()

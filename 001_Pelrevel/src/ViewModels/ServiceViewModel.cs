@@ -196,14 +196,14 @@ namespace Pelrevel.ViewModels
 		}
 
 		/// <summary>
-		/// SetupServices calls the API only while Constants.count is 0. Otherwise it re-pages the
-		/// cached allServices.
+		/// Starts again from the first range, as FetchAllData does, so the services are fetched again.
 		/// </summary>
 		public ICommand RefreshCommand => new Command(() =>
 		{
 			IsRefreshing = true;
 			Task.Run(() =>
 			{
+				App.ResetServiceListOffset();
 				SetupServices();
 				IsRefreshing = false;
 			});
@@ -313,7 +313,7 @@ namespace Pelrevel.ViewModels
 				// With 10 services, offset 0 and limit 5, the else branch takes GetRange(0, 10).
 				// Once LoadServices raises count to 1, offset becomes 5 and the range is
 				// GetRange(5, 5).
-				if (Constants.offset != allServices.Count - 1 && Constants.offset < allServices.Count)
+				if (Constants.offset < allServices.Count)
 				{
 					if ((Constants.offset + Constants.limit) > allServices.Count)
 					{
@@ -522,15 +522,16 @@ namespace Pelrevel.ViewModels
 		}
 
 		/// <summary>
-		/// Loads the next range only when a balance row of the last service in the current range
-		/// comes into view. count is raised first so SetupServices moves the offset.
+		/// Loads the next range, if there is one, only when a balance row of the last service in the
+		/// current range comes into view. count is raised first so SetupServices moves the offset.
 		/// </summary>
 		public void LoadServices(ItemVisibilityEventArgs e)
 		{
 
 			BalanceItem x = e.Item as BalanceItem;
 			var currentItem = e.Item;
-			if (x == currentItem && ((x as BalanceItem).ParentServiceItem == FirstLoadingServices[FirstLoadingServices.Count - 1]))
+			if (x == currentItem && ((x as BalanceItem).ParentServiceItem == FirstLoadingServices[FirstLoadingServices.Count - 1])
+				&& Constants.offset + Constants.limit < allServices.Count)
 			{
 				IsBusy = true;
 				Constants.count++;
