@@ -22,7 +22,9 @@ namespace Pelrevel.Headless
         public const string Help =
 @"Commands (targets are matched by their text, case-insensitive: exact first, else contained):
   tap <text>             tap a [button], <tappable text or image>, list row (•), tab, menu or toolbar item,
-                         a web page's [button] or link, or a button of the alert on top
+                         a web page's [button] or link, or a button of the alert on top; an image is named
+                         by its file (<ellipsis>), and buttons or images that share a name are numbered in
+                         screen order ([Submit 1], [Submit 2]: tap Submit 2)
   type <field> = <text>  type into a field, named by its placeholder, name or number (type 1 = ...)
   pick <picker> = <item> choose an item (or a date yyyy-mm-dd) in a picker
   toggle <switch>        flip a switch
@@ -54,6 +56,8 @@ namespace Pelrevel.Headless
             public List<string> Names;
             public Action<string> Act;
             public bool Disabled;
+            /// <summary>How a button or image shows ([Submit], &lt;ellipsis&gt;), numbered when several do.</summary>
+            public string Shown;
         }
 
         private sealed class ListState
@@ -321,6 +325,19 @@ namespace Pelrevel.Headless
                 })));
             }
             Walk(page, "");
+            // Buttons and images that show the same get a number each, in screen order, and keep their plain name too.
+            foreach (var same in targets.Where(t => t.Shown != null).GroupBy(t => t.Shown, StringComparer.OrdinalIgnoreCase).Where(g => g.Count() > 1))
+            {
+                int at = 0, number = 0;
+                foreach (var target in same)
+                {
+                    var numbered = target.Shown.Insert(target.Shown.Length - 1, " " + ++number);
+                    at = text.ToString().IndexOf(target.Shown, at, StringComparison.Ordinal);
+                    text.Remove(at, target.Shown.Length).Insert(at, numbered);
+                    at += numbered.Length;
+                    target.Names.Insert(0, numbered.Substring(1, numbered.Length - 2));
+                }
+            }
             foreach (var flyout in chain.OfType<FlyoutPage>())
             {
                 var start = text.Length;
@@ -430,6 +447,7 @@ namespace Pelrevel.Headless
                             controller.SendClicked();
                         }, buttonText);
                         targets[targets.Count - 1].Disabled = !button.IsEnabled;
+                        targets[targets.Count - 1].Shown = "[" + buttonText + "]";
                         break;
                     case InputView input:
                         Field(input, indent);
@@ -472,12 +490,15 @@ namespace Pelrevel.Headless
                         foreach (var (name, tap) in web.Taps())
                             Add("tap", () => _ = tap(), name);
                         break;
-                    case Image image:
+                    case Image _:
+                    case IconView _:
                         if (tapOwner != null && !HasText(tapOwner))
                         {
-                            var file = (image.Source as FileImageSource)?.File ?? image.AutomationId ?? "image";
-                            Tappable(System.IO.Path.GetFileNameWithoutExtension(file));
-                            Line(indent, "<" + System.IO.Path.GetFileNameWithoutExtension(file) + ">");
+                            var file = System.IO.Path.GetFileNameWithoutExtension((element as IconView)?.Source
+                                ?? ((element as Image)?.Source as FileImageSource)?.File ?? element.AutomationId ?? "image");
+                            Tappable(file);
+                            Line(indent, "<" + file + ">");
+                            targets[targets.Count - 1].Shown = "<" + file + ">";
                         }
                         break;
                     case ListView list:

@@ -32,11 +32,9 @@ namespace Selfcare
 
         static void MapApi(WebApplication app, State s)
         {
-            var sessions = new Dictionary<string, (JObject User, string AccessNo, DateTime Expires)>();
+            var sessions = s.Sessions;
             var rsa = new Dictionary<string, RSA>();
             var orders = new Dictionary<string, JObject>();
-            long nextUid = 900000;
-            Prepare(s.Data);
 
             // "user:password:accessNo:version:release:lang"; "sessionId:rsa(base64 of it)" when the RSA switch is on.
             string[] Credentials(HttpRequest r, out IResult error)
@@ -133,7 +131,7 @@ namespace Selfcare
             Map("GET", "/network/services/v1/{accessNo}", c => Found(Service(c.User, c.Arg("accessNo")) == null ? null
                 : c.User["networkServices"][c.Arg("accessNo")] ?? new JObject { ["messages"] = new JArray(), ["topLevelServices"] = new JArray() }));
             Map("GET", "/moreapps/v1", c => Json(s.Data["moreApp"]));
-            Map("GET", "/usage/filters/v1", c => Json(s.Data["filters"]));
+            Map("GET", "/usage/filters/v1", c => Json(s.Data["filters"][c.Q("bill") == "true" ? "bill" : "balance"]));
             Map("GET", "/bills/v1/{billId}/pdf", c => Bill(c) is JToken b && (bool?)b["isPdfAvailable"] == true
                 ? Results.Bytes(BillPdf(c.User, b), "application/pdf", b["id"] + ".pdf") : Results.NotFound());
             Map("GET", "/usage/balance/v1/{serviceUid}/{balanceUid}", c => c.User["services"].Where(v => (string)v["id"] == c.Arg("serviceUid")).SelectMany(Balances)
@@ -210,7 +208,7 @@ namespace Selfcare
                     var loyalty = Balances(service).Concat(payer["services"].SelectMany(Balances)).FirstOrDefault(b => (string)b["balGroupCd"] == "LOYALTY");
                     if (points == null || loyalty == null) return Failed;
                     if (Num(loyalty, "remainingValue") < points) return Insufficient;
-                    loyalty["remainingValue"] = Num(loyalty, "remainingValue") - points;
+                    loyalty["remainingValue"] = (long)(Num(loyalty, "remainingValue") - points);
                 }
                 else if (byCredit)
                 {
@@ -264,7 +262,7 @@ namespace Selfcare
                     c.User["paymentCard"] = new JObject
                     {
                         ["cardNo"] = "************1111", ["cardName"] = Name(c.User).ToUpperInvariant(), ["cardType"] = "MASTERCARD",
-                        ["expDate"] = DateTime.UtcNow.AddYears(3).ToString("yyyy-MM-dd 00:00:00"), ["cardUID"] = "CRD-" + nextUid++, ["billingAgreementId"] = "BA-" + nextUid++
+                        ["expDate"] = DateTime.UtcNow.AddYears(3).ToString("yyyy-MM-dd 00:00:00"), ["cardUID"] = "CRD-" + s.NextUid++, ["billingAgreementId"] = "BA-" + s.NextUid++
                     };
                 }
                 return R(Apply(receiving, boost));
@@ -276,9 +274,11 @@ namespace Selfcare
 
             Map("POST", "/balance/transfer/v1", c =>
             {
-                var source = Service(c.User, c.B("sourceAccessNo") ?? c.AccessNo);
+                // The app sends the primary access number as the source; the balance's logical id says whose it is.
+                bool Logical(JToken b) => b["balanceLogicalIds"]?.Any(i => (int)i == (int?)c.Body["balLogicIdFrom"]) == true;
+                var source = c.User["services"].FirstOrDefault(v => Balances(v).Any(Logical));
                 var target = AnyService(s, c.B("targetAccessNo"));
-                var from = source == null ? null : Balances(source).FirstOrDefault(b => (int?)b["balanceDefinitionId"] == (int?)c.Body["balDefIdFrom"] && (bool?)b["balanceTransferable"] == true);
+                var from = source == null ? null : Balances(source).FirstOrDefault(b => Logical(b) && (bool?)b["balanceTransferable"] == true);
                 var to = from == null || !Transferable(target, (string)source["accessNo"]) ? null : Balances(target).FirstOrDefault(b =>
                     (string)b["unitSystemCd"] == (string)from["unitSystemCd"] && (string)b["balGroupCd"] == (string)from["balGroupCd"] && (string)b["accountCd"] == (string)from["accountCd"]);
                 var amount = to == null ? 0 : Flag(c.Body["isCompleteTransfer"]) ? Num(from, "remainingValue") : Num(c.Body, "targetAmount");
@@ -300,7 +300,7 @@ namespace Selfcare
                 if (products == null || added.Concat(removed).Contains(null)) return Failed;
                 var upfront = added.SelectMany(p => p["charges"] ?? new JArray()).Where(x => (bool?)x["upfront"] == true).Sum(x => Num(x, "tariffCharge"));
                 if (upfront > 0 && !paidUpfront && (c.Body["upfrontPaymentsDetailItem"]?.Type != JTokenType.Object || !s.CardPaymentsPaid)) return Declined;
-                added.ForEach(p => p["equipUid"] = nextUid++);
+                added.ForEach(p => p["equipUid"] = s.NextUid++);
                 removed.ForEach(p => p["equipUid"] = 0);
                 return Ok;
             }
@@ -519,7 +519,7 @@ namespace Selfcare
         {
             if (Credit(service) is JObject credit) service["creditBalanceTotal"] = Num(credit, "remainingValue");
             var loyalty = Balances(service).Where(b => (string)b["balGroupCd"] == "LOYALTY").ToList();
-            if (loyalty.Count > 0) service["loyaltyBalanceTotal"] = loyalty.Sum(b => Num(b, "remainingValue"));
+            if (loyalty.Count > 0) service["loyaltyBalanceTotal"] = (long)loyalty.Sum(b => Num(b, "remainingValue"));
         }
 
         /// <summary>Balance can go to another customer's or the same customer's prepaid service, not back to its source.</summary>

@@ -2,9 +2,11 @@
 // neither of which can be had here. One ASP.NET Core process on 127.0.0.1 serves both: the REST API the app's
 // RestService calls (Api.cs) and a plain OpenID Connect sign-in service under
 // /auth/realms/CERPROD_SELF/protocol/openid-connect (auth, token, userinfo, logout). Data comes from seed.json
-// (embedded; --seed FILE overrides it) and is kept in memory only, so every start begins from the seed.
+// (embedded; --seed FILE overrides it). With --state FILE the accounts, sign-in sessions and tokens are written
+// to that file after every request and read from it at the next start (the seed only when there is no such
+// file yet, or when --seed is given); without it they are kept in memory only.
 //
-// Command line: [PORT | --urls http://127.0.0.1:PORT] [--token-lifetime SECONDS] [--seed FILE]
+// Command line: [PORT | --urls http://127.0.0.1:PORT] [--token-lifetime SECONDS] [--seed FILE] [--state FILE]
 // In-process: SelfcareServer.Start(port, args) returns the started WebApplication (dispose it to stop).
 using System;
 using System.Collections.Generic;
@@ -39,21 +41,25 @@ namespace Selfcare
 
         public static WebApplication Build(string[] args)
         {
-            string url = "http://127.0.0.1:5080", seedFile = null;
+            string url = "http://127.0.0.1:5080", seedFile = null, stateFile = null;
             int lifetime = 300;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--urls" && i + 1 < args.Length) url = args[++i];
                 else if (args[i] == "--token-lifetime" && i + 1 < args.Length) lifetime = int.Parse(args[++i]);
                 else if (args[i] == "--seed" && i + 1 < args.Length) seedFile = args[++i];
+                else if (args[i] == "--state" && i + 1 < args.Length) stateFile = args[++i];
                 else if (int.TryParse(args[i], out int port)) url = "http://127.0.0.1:" + port;
             }
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             builder.Logging.SetMinimumLevel(LogLevel.Warning).AddFilter("Microsoft.Hosting.Lifetime", LogLevel.Information);
             builder.WebHost.UseUrls(url);
             var app = builder.Build();
-            var seed = seedFile != null ? File.ReadAllText(seedFile) : new StreamReader(typeof(SelfcareServer).Assembly.GetManifestResourceStream("seed.json")).ReadToEnd();
-            var state = new State(JObject.Parse(seed, new JsonLoadSettings { CommentHandling = CommentHandling.Ignore }), lifetime);
+            var saved = seedFile == null && stateFile != null && File.Exists(stateFile) ? JObject.Parse(File.ReadAllText(stateFile)) : null;
+            var seed = saved != null ? null : seedFile != null ? File.ReadAllText(seedFile) : new StreamReader(typeof(SelfcareServer).Assembly.GetManifestResourceStream("seed.json")).ReadToEnd();
+            var state = new State(saved != null ? (JObject)saved["data"] : JObject.Parse(seed, new JsonLoadSettings { CommentHandling = CommentHandling.Ignore }), lifetime) { StateFile = stateFile };
+            if (saved != null) state.Restore(saved);
+            else Prepare(state.Data);
             MapKeycloak(app, state);
             MapApi(app, state);
             return app;
@@ -67,6 +73,11 @@ namespace Selfcare
             public readonly Dictionary<string, (JObject User, DateTime Expires, string Offline)> AccessTokens = new Dictionary<string, (JObject, DateTime, string)>();
             public readonly Dictionary<string, JObject> OfflineTokens = new Dictionary<string, JObject>();
             public readonly Dictionary<string, (JObject User, string RedirectUri)> Codes = new Dictionary<string, (JObject, string)>();
+            /// <summary>The REST API's sessions (/auth/login/v1) by session token.</summary>
+            public readonly Dictionary<string, (JObject User, string AccessNo, DateTime Expires)> Sessions = new Dictionary<string, (JObject, string, DateTime)>();
+            public long NextUid = 900000;
+            /// <summary>Where Save keeps the state for the next start (--state), or null.</summary>
+            public string StateFile;
             /// <summary>Card payments succeed only while a test has set this through POST /test/payments/paid.</summary>
             public bool CardPaymentsPaid;
 
@@ -79,6 +90,29 @@ namespace Selfcare
             public IEnumerable<JObject> Customers => Data["customers"].Children<JObject>();
 
             public JObject Customer(string username) => Customers.FirstOrDefault(c => string.Equals((string)c["username"], username, StringComparison.OrdinalIgnoreCase));
+
+            /// <summary>Writes the accounts, sessions and tokens to StateFile; gateway orders and sign-in codes are not kept.</summary>
+            public void Save()
+            {
+                if (StateFile == null) return;
+                string U(JObject user) => (string)user["username"];
+                File.WriteAllText(StateFile + ".tmp", JsonConvert.SerializeObject(new
+                {
+                    data = Data, nextUid = NextUid,
+                    sessions = Sessions.ToDictionary(p => p.Key, p => new { user = U(p.Value.User), accessNo = p.Value.AccessNo, expires = p.Value.Expires }),
+                    accessTokens = AccessTokens.ToDictionary(p => p.Key, p => new { user = U(p.Value.User), expires = p.Value.Expires, offline = p.Value.Offline }),
+                    offlineTokens = OfflineTokens.ToDictionary(p => p.Key, p => U(p.Value))
+                }));
+                File.Move(StateFile + ".tmp", StateFile, true);
+            }
+
+            public void Restore(JObject saved)
+            {
+                NextUid = (long)saved["nextUid"];
+                foreach (var p in (JObject)saved["sessions"]) Sessions[p.Key] = (Customer((string)p.Value["user"]), (string)p.Value["accessNo"], (DateTime)p.Value["expires"]);
+                foreach (var p in (JObject)saved["accessTokens"]) AccessTokens[p.Key] = (Customer((string)p.Value["user"]), (DateTime)p.Value["expires"], (string)p.Value["offline"]);
+                foreach (var p in (JObject)saved["offlineTokens"]) OfflineTokens[p.Key] = Customer((string)p.Value);
+            }
 
             public string IssueAccessToken(JObject user, string offline)
             {
@@ -105,7 +139,9 @@ namespace Selfcare
         {
             lock (s)
             {
-                return handler();
+                var result = handler();
+                s.Save();
+                return result;
             }
         }
 

@@ -25,10 +25,13 @@ namespace Pelrevel.Tests
             return Screen.Show();
         }
 
-        /// <summary>A service's ellipsis menu on the Services tab: its issues or its network settings.</summary>
-        private string FromService(string accessNo, Action<ServiceViewModel, ServiceItem> open)
+        /// <summary>
+        /// A service's ellipsis on the Services tab, then its issues or network settings: the ellipsis opens its popup only when
+        /// their switch is On, so the test opens the page as the popup's item would.
+        /// </summary>
+        private string FromService(string ellipsis, string accessNo, Action<ServiceViewModel, ServiceItem> open)
         {
-            Do("tap Services");
+            Do("tap Services", "tap " + ellipsis);
             HeadlessPlatform.Ui.Invoke(() => open((ServiceViewModel)HeadlessWindow.Chain(HeadlessWindow.TopPage()).OfType<ServicesPage>().First().BindingContext,
                 BusinessManager.GetAllServices().First(s => s.AccessNo == accessNo)));
             Screen.Settle();
@@ -38,15 +41,6 @@ namespace Pelrevel.Tests
         /// <summary>Whether the view with this AutomationId on the page shown takes touches.</summary>
         private bool Enabled(string automationId) => HeadlessPlatform.Ui.Get(() => ((IElementController)HeadlessWindow.Chain(HeadlessWindow.TopPage()).Last())
             .Descendants().OfType<View>().First(v => v.AutomationId == automationId).IsEnabled);
-
-        /// <summary>Taps the last button with this text (the screen's tap takes the first).</summary>
-        private string TapLast(string text)
-        {
-            HeadlessPlatform.Ui.Invoke(() => ((IButtonController)((IElementController)HeadlessWindow.Chain(HeadlessWindow.TopPage()).Last())
-                .Descendants().OfType<Button>().Last(b => b.Text == text)).SendClicked());
-            Screen.Settle();
-            return Screen.Show();
-        }
 
         [Fact]
         public void AccountDetailsChangeTheBillDeliveryAndNumbers()
@@ -165,7 +159,7 @@ namespace Pelrevel.Tests
             Assert.Contains("[Reopen issue]", Do("show"));
 
             Do("back");
-            issues = FromService("BB1029384", (vm, s) => vm.ViewIssuesForService(s));
+            issues = FromService("ellipsis 4", "BB1029384", (vm, s) => vm.ViewIssuesForService(s));
             Assert.Contains("No open issues", issues);
             Assert.DoesNotContain("My June bill", issues);
         }
@@ -174,7 +168,7 @@ namespace Pelrevel.Tests
         public void AnIssueIsRaisedForTheServiceItsPageWasOpenedFrom()
         {
             SignIn();
-            FromService("0831112222", (vm, s) => vm.ViewIssuesForService(s));
+            FromService("ellipsis 2", "0831112222", (vm, s) => vm.ViewIssuesForService(s));
             var raise = Do("tap Raise issue");
             Assert.Contains("picker Service: 0831112222", raise);
             var issues = Do("pick Issue type = Network fault", "type Description = No data since Monday", "tap Raise issue", "tap Confirm");
@@ -230,17 +224,17 @@ namespace Pelrevel.Tests
         public void NetworkSettingsChangeFromAServicesSettings()
         {
             SignIn();
-            var settings = FromService("0871234567", (vm, s) => vm.ViewSettingForService(s));
+            var settings = FromService("ellipsis 3", "0871234567", (vm, s) => vm.ViewSettingForService(s));
             Assert.Contains("switch Voicemail: on", settings);
             settings = Do("toggle Voicemail");
             Assert.Contains("Your network settings have been applied.", settings);
             Assert.Contains("switch Voicemail: off", settings);
             Assert.Contains("Your network settings have been applied.", Do("type New PIN = 4321", "type Confirm password = 4321", "tap Submit"));
             Do("type Divert to number = 0871112222", "pick Select = Always");
-            Assert.Contains("Your network settings have been applied.", TapLast("Submit"));
+            Assert.Contains("Your network settings have been applied.", Do("tap Submit 2"));
 
             Do("back");
-            settings = FromService("0871234567", (vm, s) => vm.ViewSettingForService(s));
+            settings = FromService("ellipsis 3", "0871234567", (vm, s) => vm.ViewSettingForService(s));
             Assert.Contains("switch Voicemail: off", settings);
             Assert.Contains("picker Select: Always", settings);
         }
@@ -249,11 +243,11 @@ namespace Pelrevel.Tests
         public void NetworkSettingsCheckThePatternAndPasswordAndAreThrottled()
         {
             SignIn();
-            FromService("0871234567", (vm, s) => vm.ViewSettingForService(s));
+            FromService("ellipsis 3", "0871234567", (vm, s) => vm.ViewSettingForService(s));
             Assert.Contains("The passwords do not match.", Do("type New PIN = 4321", "type Confirm password = 4322", "tap Submit"));
             Assert.Contains("Please enter a valid password.", Do("type New PIN = 43", "type Confirm password = 43", "tap Submit"));
             Do("type Divert to number = 08");
-            Assert.Contains("Please enter a valid password.", TapLast("Submit"));
+            Assert.Contains("Please enter a valid password.", Do("tap Submit 2"));
 
             // The seed's config allows 3 changes in 300 seconds; a refused change puts the switch back.
             Do("toggle Voicemail", "toggle Voicemail", "toggle Voicemail");

@@ -77,7 +77,9 @@ namespace Pelrevel.Tests
             Assert.Equal(14, UsageRows(Do("scroll", "scroll")));
 
             Assert.Matches(@"• <Date/time> \| <Called number> \| <Charges>\s+• <05/03/2025 [\d:]+>", Do("tap Sort", "tap Date (oldest first)"));
-            var filtered = Do("tap Filter", "pick StartDatePicker = 2025-06-05", "pick EndDatePicker = 2025-06-08", "tap Done");
+            // A balance's usage is one service's: no Service filter, which a bill's usage has.
+            Assert.Matches(@"• Date range\s+• Location\s+• Called number", Do("tap Filter"));
+            var filtered = Do("pick StartDatePicker = 2025-06-05", "pick EndDatePicker = 2025-06-08", "tap Done");
             Assert.Equal(4, UsageRows(filtered));
             Assert.Matches(@"• <06/05/2025 [\d:]+> \| <0879998877>", filtered);
         }
@@ -87,7 +89,8 @@ namespace Pelrevel.Tests
         {
             SignIn();
             Assert.Equal(4, UsageRows(Do("tap Bills", "tap June", "tap View usage")));
-            var roaming = Do("tap Filter", "tap Location", "tap International roaming", "tap Done");
+            Assert.Matches(@"• Date range\s+• Service\s+• Location\s+• Called number", Do("tap Filter"));
+            var roaming = Do("tap Location", "tap International roaming", "tap Done");
             Assert.Equal(1, UsageRows(roaming));
             Assert.Contains("<1m 35s> | <€1.20>", roaming);
             var home = Do("tap Filter", "tap Location", "tap Home", "tap Done");

@@ -58,17 +58,20 @@ namespace Pelrevel.Tests
         }
 
         [Fact]
-        public async Task BoostUpsByCreditSpendTheCreditAndStoredCardPaymentsNeedPaying()
+        public async Task BoostUpsByCreditOrPointsSpendThemAndStoredCardPaymentsNeedPaying()
         {
             await LogIn(Ciaran, CiaranPassword);
             var line = BusinessManager.GetPrimaryAccessNumber();
             Assert.Equal(0, BusinessManager.PostBoostUp("DATA1G", "A", "1", line, true, false, "false", "true"));
             Assert.Equal(1000, BusinessManager.PostBoostUp("DATA5G", "A", "2", line, true, false, "false", "true"));
+            Assert.Equal(0, BusinessManager.PostBoostUp("MIN100", "A", "1", line, false, true, "false", "N"));
             // The boost-up page drops the services' refresh stamp before it reads them again.
             DatabaseService.Instance.RemoveRefreshDetails(StateInformation.RefreshType.Service);
             var mobile = BusinessManager.GetAllServices().Single();
             Assert.Equal(10.5m, mobile.CreditBalanceTotal);
             Assert.Equal(4294967296m, mobile.GetUniqueBalances().Single(b => b.UniqueId == "C-DATA").RemainingValue);
+            // The booster page reads the points back with Convert.ToInt32: a whole number.
+            Assert.Equal("350", mobile.LoyaltyPointBalanceTotal.ToString());
 
             Assert.NotEqual(0, BusinessManager.PostBoostUp("MIN100", "A", "1", line, false, false, "false", "true"));
             SetCardPaymentsPaid();

@@ -107,7 +107,9 @@ namespace Pelrevel.Tests
         public void RecurringPrepaidRenewalStopsStartsAndThePlanRestartsOnTheServer()
         {
             SignIn(Ciaran, CiaranPassword);
-            Do("tap Services");
+            // The plan's package lists the line it renews; its renewal buttons show there when the switch is On.
+            Assert.Matches("Prepay Smart 15\\s+0869876543", Do("tap GSM"));
+            Do("back", "tap Services");
             var services = ViewModelOf<ServiceViewModel>();
             var plan = BusinessManager.GetAllServices().Single();
 

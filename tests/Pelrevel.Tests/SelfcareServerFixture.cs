@@ -33,8 +33,11 @@ namespace Pelrevel.Tests
             DatabaseLayer.TruncateAllTables();
         }
 
-        /// <summary>Starts the server on <paramref name="port"/> (0: a free one), from <paramref name="seed"/> when given.</summary>
-        protected void StartServer(int tokenLifetime = 300, int port = 0, string seed = null)
+        /// <summary>
+        /// Starts the server on <paramref name="port"/> (0: a free one), from <paramref name="seed"/> when given, keeping its state
+        /// in <paramref name="state"/> when given.
+        /// </summary>
+        protected void StartServer(int tokenLifetime = 300, int port = 0, string seed = null, string state = null)
         {
             if (port == 0)
             {
@@ -43,8 +46,9 @@ namespace Pelrevel.Tests
                 port = ((IPEndPoint)listener.LocalEndpoint).Port;
                 listener.Stop();
             }
-            var args = new[] { "--token-lifetime", tokenLifetime.ToString() };
-            server = Selfcare.SelfcareServer.Start(port, seed == null ? args : args.Concat(new[] { "--seed", seed }).ToArray());
+            var args = new[] { "--token-lifetime", tokenLifetime.ToString() }.Concat(seed == null ? new string[0] : new[] { "--seed", seed })
+                .Concat(state == null ? new string[0] : new[] { "--state", state });
+            server = Selfcare.SelfcareServer.Start(port, args.ToArray());
             url = "http://127.0.0.1:" + port;
             Environment.SetEnvironmentVariable("PELREVEL_BASE_SERVER_URL", url);
             Environment.SetEnvironmentVariable("PELREVEL_SELF_SERVICE_URL", url);

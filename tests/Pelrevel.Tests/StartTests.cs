@@ -82,6 +82,26 @@ namespace Pelrevel.Tests
         }
 
         [Fact]
+        public void AfterTheProgramAndServerStartAgainTheSessionAndATopUpAreKept()
+        {
+            var state = Path.Combine(DeviceServices.DataFolder, "selfcare-server.json");
+            File.Delete(state);
+            StopServer();
+            StartServer(state: state);
+            SignIn();
+            Do("tap Services", "tap Add top-up", "tap 1GB Data Add-on", "tap Pay €5.00", "tap Confirm", "tap Confirm");
+
+            StopServer();
+            StartServer(state: state);
+            Open();
+            Assert.Contains("• Paid on | 05/14/2025 | €81.20", Do("tap Payments"));
+            var signIn = Do("menu", "tap Log out");
+            Assert.DoesNotContain("Sign-out failed", signIn);
+            Assert.Contains("[Log in]", signIn);
+            Assert.Contains("• Credit | €1.20 left", Do("tap Log in", "signin " + Aoife + " " + AoifePassword, "tap Skip", "tap Services"));
+        }
+
+        [Fact]
         public void AServerThatNoLongerSupportsTheReleaseShowsTheUpdatePage()
         {
             RestartServer(seed => seed["minimumReleaseNumber"] = "22.3.0.0");

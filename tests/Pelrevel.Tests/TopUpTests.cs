@@ -134,6 +134,16 @@ namespace Pelrevel.Tests
             Assert.Contains("Credit | €18.55 left", Do("tap Services"));
         }
 
+        [Fact]
+        public void TransferFromAnotherLineOfTheAccountTakesThatLinesBalance()
+        {
+            SignIn();
+            var family = BusinessManager.GetAllServices().Single(s => s.AccessNo == "0831112222");
+            Push((overview, nav) => new BalanceTransferPage(nav, family.GetUniqueBalances().First(b => b.BalanceDescription == "Credit")));
+            Do("type 1 = 0869876543", "tap Continue", "type 2 = 4", "tap Submit");
+            Assert.Contains("toast: Your balance has been transferred.", Do("tap Confirm"));
+        }
+
         private static BalanceItem BalanceOf(string description) =>
             BusinessManager.GetPrimaryService(BusinessManager.GetPrimaryAccessNumber()).GetUniqueBalances().First(b => b.BalanceDescription == description);
     }
