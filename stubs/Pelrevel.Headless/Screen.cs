@@ -500,7 +500,7 @@ namespace Pelrevel.Headless
                             Line(indent, "<" + file + ">");
                             targets[targets.Count - 1].Shown = "<" + file + ">";
                         }
-                        else if (image.Source is StreamImageSource)
+                        else if ((element as Image)?.Source is StreamImageSource)
                             Line(indent, "(image)");
                         break;
                     case ListView list:
