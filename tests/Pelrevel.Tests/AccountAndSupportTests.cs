@@ -206,6 +206,7 @@ namespace Pelrevel.Tests
             Assert.Contains("Your issue has been reopened.", chat);
             Assert.Contains("It drops again.", chat);
             Assert.Contains("[Reply]", chat);
+            Assert.DoesNotContain("This issue is closed.", chat);
             Assert.DoesNotContain("offline", chat);
         }
 

@@ -106,6 +106,8 @@ namespace Pelrevel.Tests
             var may = Do("pick Select bill = May");
             Assert.Contains("04/01/2025 - 05/01/2025", may);
             Assert.Contains("• No call usage", may);
+            // Back to the later bill, the filter's dates are that bill's.
+            Assert.Matches(@"StartDatePicker: 2025-05-01\s+To:\s+date EndDatePicker: 2025-06-01", Do("pick Select bill = June", "tap Filter"));
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using Pelrevel.BusinessLayer.Model;
 using Pelrevel.Models;
 using pelrevel.mobile.BusinessLayer;
 using pelrevel.mobile.BusinessLayer.Model;
+using pelrevel.mobile.Web;
 using SqliteAsync.Services;
 using Xunit;
 
@@ -64,8 +65,6 @@ namespace Pelrevel.Tests
             var line = BusinessManager.GetPrimaryAccessNumber();
             Assert.Equal(0, BusinessManager.PostBoostUp("DATA1G", "A", "1", line, true, false, "false", "true"));
             Assert.Equal(1000, BusinessManager.PostBoostUp("DATA5G", "A", "2", line, true, false, "false", "true"));
-            // The boost-up page drops the services' refresh stamp before it reads them again.
-            DatabaseService.Instance.RemoveRefreshDetails(StateInformation.RefreshType.Service);
             var mobile = BusinessManager.GetAllServices().Single();
             Assert.Equal(10.5m, mobile.CreditBalanceTotal);
             Assert.Equal(4294967296m, mobile.GetUniqueBalances().Single(b => b.UniqueId == "C-DATA").RemainingValue);
@@ -133,11 +132,13 @@ namespace Pelrevel.Tests
         {
             await LogIn(Aoife, AoifePassword);
             Assert.Equal("0871234567", BusinessManager.GetPersonalDetails().PhoneNumber1);
-            Assert.Equal(0, BusinessManager.SaveAccountDetails("PAPER", "aoife@example.net", "0870000000", "", true));
+            // Saved elsewhere (not through BusinessManager): the stored copy is answered until the interval ends.
+            new RestService().RestCall<ApiResponse>("/user/details/v1", RestService.RestMethod.Put, BusinessManager.GetAuth().Token.GetAuthString(), true,
+                new AccountUpdateDetails("PAPER", "aoife@example.net", "0870000000", "", true), true, false);
             Assert.Equal("0871234567", BusinessManager.GetPersonalDetails().PhoneNumber1);
-            // The account page drops the stamp after saving.
-            DatabaseService.Instance.RemoveRefreshDetails(StateInformation.RefreshType.UserDetails);
-            Assert.Equal("0870000000", BusinessManager.GetPersonalDetails().PhoneNumber1);
+            // A save through BusinessManager drops the stamp of the details it changes.
+            Assert.Equal(0, BusinessManager.SaveAccountDetails("PAPER", "aoife@example.net", "0870000001", "", true));
+            Assert.Equal("0870000001", BusinessManager.GetPersonalDetails().PhoneNumber1);
 
             StopServer();
             DatabaseService.Instance.RemoveRefreshDetails(StateInformation.RefreshType.UserDetails);

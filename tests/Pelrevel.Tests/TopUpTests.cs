@@ -37,6 +37,27 @@ namespace Pelrevel.Tests
             var overview = Do("tap Add to my bill", "tap Confirm");
             Assert.Contains("toast: Your booster has been added.", overview);
             Assert.Contains("[Overview]", overview);
+            Assert.Matches(@"Outstanding amount\s+€96.40", Do("refresh"));
+        }
+
+        [Fact]
+        public void TopUpOfThePrepaidLineGoesOnTheBill()
+        {
+            SignIn();
+            var services = Do("tap Services", "tap Add top-up", "tap €10 Top-up", "tap Add to my bill", "tap Confirm");
+            Assert.Contains("toast: Your top-up has been added.", services);
+            Assert.Contains("Credit | €16.20 left", services);
+        }
+
+        [Fact]
+        public void LoyaltyPointsPurchaseSaysItIsPaidWithPoints()
+        {
+            SignIn(Ciaran, CiaranPassword);
+            Do("pick Balance group = Allowances", "tap Add top-up");
+            // The loyalty switch shows as it does with FuncSwitchLoyaltyPointsOnOff "On".
+            HeadlessPlatform.Ui.Invoke(() => ((BaseAddBoosterViewModel)HeadlessWindow.Chain(HeadlessWindow.TopPage()).OfType<AddBoosterToBalance>().Single().BindingContext).IsLoyaltyVisible = true);
+            Assert.Contains("This will be paid with your loyalty points.", Do("toggle You have 650 loyalty points", "tap 1GB Data Add-on", "tap Confirm"));
+            Assert.Contains("toast: Your top-up has been added.", Do("tap Confirm"));
         }
 
         [Fact]
@@ -130,7 +151,8 @@ namespace Pelrevel.Tests
             var popup = Do("type 2 = 12.346", "tap Submit");
             Assert.Matches("Transfer amount\\s+12.35\\s+Remaining balance\\s+7.65", popup);
             Assert.Contains("toast: Your balance has been transferred.", Do("tap Confirm"));
-            Do("menu", "tap Log out", "tap Log in", "signin " + Aoife + " " + AoifePassword, "tap Skip");
+            Assert.Contains("€3.15 left", Do("refresh", "tap Add top-up"));
+            Do("back", "menu", "tap Log out", "tap Log in", "signin " + Aoife + " " + AoifePassword, "tap Skip");
             Assert.Contains("Credit | €18.55 left", Do("tap Services"));
         }
 

@@ -43,7 +43,6 @@ namespace Pelrevel.ViewModels
         private string formatedLoyaltyPointCharge;
         private int? loyaltyPointCharge;
         private bool isLoyaltyPointNotAvailable;
-        private bool isLoyaltySelected;
         private bool loyaltyEnable = true;
         private bool _IsRotateImageClicked;
         private bool isItemSelectedForLoyalty;
@@ -166,16 +165,6 @@ namespace Pelrevel.ViewModels
             {
                 isLoyaltyPointNotAvailable = value;
                 OnPropertyChanged(nameof(IsLoyaltyPointNotAvailable));
-            }
-        }
-
-        public bool IsLoyaltySelected
-        {
-            get => isLoyaltySelected;
-            set
-            {
-                isLoyaltySelected = value;
-                OnPropertyChanged(nameof(IsLoyaltySelected));
             }
         }
 
@@ -644,7 +633,7 @@ namespace Pelrevel.ViewModels
                     }
 
                 }
-                else if (topupViaInvoice && !IsSupportGifting && byInvoice)
+                else if ((topupViaInvoice || config.postpaidtoprepaidViaInvoice) && !IsSupportGifting && byInvoice)
                 {
                     statusCode = await Task.Run(() => BusinessManager.PostBoostUp(
                               _selectedBoostUp.TariffCode, _selectedBoostUp.TariffSx, _selectedBoostUp.TariffVersion, _service.AccessNo, false, false,

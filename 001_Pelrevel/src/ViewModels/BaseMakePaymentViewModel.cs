@@ -111,13 +111,13 @@ namespace Pelrevel.ViewModels
         }
 
         private bool isUserLoyaltySeleted = false;
-        public bool IsUserLoyaltySeleted
+        public bool IsLoyaltySelected
         {
             get { return isUserLoyaltySeleted; }
             set
             {
                 isUserLoyaltySeleted = value;
-                OnPropertyChanged("IsUserLoyaltySeleted");
+                OnPropertyChanged("IsLoyaltySelected");
             }
         }
 
@@ -245,7 +245,7 @@ namespace Pelrevel.ViewModels
             IsBusy = true;
 
             MakePaymentButtonEnabled = false;
-            if (!IsUserLoyaltySeleted)
+            if (!IsLoyaltySelected)
             {
                 if (SelectedPaymentOption == "cardPayment")
                 {

@@ -23,7 +23,16 @@ namespace Pelrevel.ViewModels
     {
         protected INavigation navigationRef;
         private ObservableCollection<Reply> _replies = new ObservableCollection<Reply>();
-        public Issue Issue { get; set; }
+        private Issue _issue;
+        public Issue Issue
+        {
+            get => _issue;
+            set
+            {
+                _issue = value;
+                OnPropertyChanged("Issue");
+            }
+        }
         private IssueHeaderViewModel issueHeader;
         private string newReply;
         private bool _reopenIssueButtonVisible;
@@ -528,10 +537,10 @@ namespace Pelrevel.ViewModels
                 // Only the first match is used.
                 var issue = issueResult[0];
                 NewReply = "";
-                // A new Issue is built from the result before setup, so the replies shown come
-                // from that new object.
-                var item = new Issue(issue);
-                SetUpReplies(item);
+                // The page's Issue is replaced by the one built from the result, so the closed
+                // notice and the replies follow the issue as it is now.
+                Issue = new Issue(issue);
+                SetUpReplies(Issue);
                 // After the list is rebuilt, the page is asked to scroll to the newest reply.
                 MessagingCenter.Send<IssueChatViewModel, string>(this, "Scroll to the end of the list", "scroll down");
                 //set the last refresh date time

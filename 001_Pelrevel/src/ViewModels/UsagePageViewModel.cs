@@ -1131,10 +1131,9 @@ namespace Pelrevel.ViewModels
         {
             CurrentStartDateSelected = TabbedFrame[CurrentTab].UsageFilters.StartDatePreset?.Date;
             CurrentEndDateSelected = TabbedFrame[CurrentTab].UsageFilters.EndDatePreset?.Date;
-            // Both branches assign the same values. Only the order in which the two preset change
-            // notifications fire differs, which can matter to a bound date picker that clamps one
-            // bound against the other.
-            if (IsMonthEarlier)
+            // Both branches assign the same values. The bound set first is the one that keeps the
+            // date pickers' minimum at or below their maximum.
+            if (CurrentStartDateSelected <= CurrentEndDatePreset)
             {
                 CurrentStartDatePreset = CurrentStartDateSelected;
                 CurrentEndDatePreset = CurrentEndDateSelected;

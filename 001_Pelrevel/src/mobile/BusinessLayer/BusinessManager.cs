@@ -218,7 +218,7 @@ namespace pelrevel.mobile.BusinessLayer
         }
 
         public static int SaveAccountDetails(string billMediaCd, string email, string phone1, string phone2, bool marketingConsent) =>
-            Post("/user/details/v1", new AccountUpdateDetails(billMediaCd, email, phone1, phone2, marketingConsent), RestService.RestMethod.Put);
+            Post("/user/details/v1", new AccountUpdateDetails(billMediaCd, email, phone1, phone2, marketingConsent), RestService.RestMethod.Put, changes: RefreshType.UserDetails);
 
         public static MoreApp GetMoreApp() => Cached<MoreApp>(RefreshType.AlwaysRefresh, "/moreapps/v1");
 
@@ -241,7 +241,7 @@ namespace pelrevel.mobile.BusinessLayer
         public static ApiResponse GetIsBalanceTranferrable(string accessNo) => Call<ApiResponse>("/balance/transfer/v1/" + Esc(accessNo));
 
         public static ApiResponse submitBalanceTransferrable(BalanceTransfer transfer) =>
-            Call<ApiResponse>("/balance/transfer/v1", RestService.RestMethod.Post, transfer);
+            new ApiResponse { responseCode = Post("/balance/transfer/v1", transfer, changes: new[] { RefreshType.Service, RefreshType.ServiceSingle }) };
 
         // ---- bills, usage, payments ----
 
@@ -286,24 +286,26 @@ namespace pelrevel.mobile.BusinessLayer
         // ---- boost-ups ----
 
         public static int PostBoostUp(string tariffCode, string tariffSx, string tariffVersion, string accessNo, bool byCredit, bool byLoyaltyPoints, string byInvoice, string productPrepaidYN) =>
-            Post("/boostups/v1", new PostBoostUp(tariffCode, tariffSx, int.Parse(tariffVersion), accessNo, byCredit, productPrepaidYN, byInvoice, byLoyaltyPoints));
+            Post("/boostups/v1", new PostBoostUp(tariffCode, tariffSx, int.Parse(tariffVersion), accessNo, byCredit, productPrepaidYN, byInvoice, byLoyaltyPoints),
+                changes: new[] { RefreshType.Service, RefreshType.ServiceSingle, RefreshType.UserDetails });
 
         public static int PostBoostUpForGifting(string tariffCode, string tariffSx, string tariffVersion, string gifteeAccessNo, string donorAccountNo, bool donorPrepaid,
             string donorAccessNo, string giftMessage, bool byCredit, bool byLoyaltyPoints, bool byInvoice) =>
             Post("/boostups/gift/v1", new PostBoostUpForGifting(tariffCode, tariffSx, int.Parse(tariffVersion), gifteeAccessNo, byCredit, donorAccountNo, donorPrepaid,
-                donorAccessNo, giftMessage, byLoyaltyPoints, byInvoice));
+                donorAccessNo, giftMessage, byLoyaltyPoints, byInvoice), changes: new[] { RefreshType.Service, RefreshType.ServiceSingle, RefreshType.UserDetails });
 
         public static HostedPaymentWrapper GetHostedTopUpDetails(string tariffCode, string tariffSx, string tariffVersion, bool storeCard) =>
             Call<HostedPaymentWrapper>("/boostups/hosted/v1?tariffCode=" + Esc(tariffCode) + "&tariffSx=" + Esc(tariffSx) + "&tariffVersion=" + Esc(tariffVersion)
                 + "&storeCard=" + (storeCard ? "true" : "false"), extendedTimeout: true);
 
         public static int PostHostedTopUp(string orderId, string tariffCode, string tariffSx, string tariffVersion, string accessNo, bool storeCard) =>
-            Post("/boostups/hosted/v1", new HostedTopUp(orderId, tariffCode, tariffSx, tariffVersion, accessNo, storeCard), extendedTimeout: true);
+            Post("/boostups/hosted/v1", new HostedTopUp(orderId, tariffCode, tariffSx, tariffVersion, accessNo, storeCard), extendedTimeout: true,
+                changes: new[] { RefreshType.Service, RefreshType.ServiceSingle });
 
         public static int PostHostedTopUpForGifting(string orderId, string tariffCode, string tariffSx, string tariffVersion, string gifteeAccessNo, string donorAccountNo,
             bool donorPrepaid, string donorAccessNo, string giftMessage, bool byCredit, bool storeCard) =>
             Post("/boostups/hosted/gift/v1", new HostedTopupForGifting(orderId, tariffCode, tariffSx, tariffVersion, gifteeAccessNo, byCredit, donorAccountNo, donorPrepaid,
-                donorAccessNo, giftMessage, storeCard), extendedTimeout: true);
+                donorAccessNo, giftMessage, storeCard), extendedTimeout: true, changes: new[] { RefreshType.Service, RefreshType.ServiceSingle });
 
         // ---- packages ----
 
