@@ -7,6 +7,7 @@ using Pelrevel.BusinessLayer.Model;
 using Pelrevel.Models;
 using pelrevel.mobile.BusinessLayer;
 using pelrevel.mobile.BusinessLayer.Model;
+using pelrevel.mobile.Web;
 using SqliteAsync.Services;
 using Xunit;
 
@@ -20,11 +21,13 @@ namespace Pelrevel.Tests
         {
             await LogIn(Aoife, AoifePassword);
             Assert.Equal("0871234567", BusinessManager.GetPersonalDetails().PhoneNumber1);
-            Assert.Equal(0, BusinessManager.SaveAccountDetails("PAPER", "aoife@example.net", "0870000000", "", true));
+            // Saved elsewhere (not through BusinessManager): the stored copy is answered until the interval ends.
+            new RestService().RestCall<ApiResponse>("/user/details/v1", RestService.RestMethod.Put, BusinessManager.GetAuth().Token.GetAuthString(), true,
+                new AccountUpdateDetails("PAPER", "aoife@example.net", "0870000000", "", true), true, false);
             Assert.Equal("0871234567", BusinessManager.GetPersonalDetails().PhoneNumber1);
-            // The account page drops the stamp after saving.
-            DatabaseService.Instance.RemoveRefreshDetails(StateInformation.RefreshType.UserDetails);
-            Assert.Equal("0870000000", BusinessManager.GetPersonalDetails().PhoneNumber1);
+            // A save through BusinessManager drops the stamp of the details it changes.
+            Assert.Equal(0, BusinessManager.SaveAccountDetails("PAPER", "aoife@example.net", "0870000001", "", true));
+            Assert.Equal("0870000001", BusinessManager.GetPersonalDetails().PhoneNumber1);
 
             StopServer();
             DatabaseService.Instance.RemoveRefreshDetails(StateInformation.RefreshType.UserDetails);
