@@ -38,7 +38,7 @@ namespace pelrevel.mobile.BusinessLayer
         /// </summary>
         public static string NetworkServiceAccessNo { get; set; }
 
-        // ---- helpers ----
+        #region Helpers
 
         private static T Stored<T>() where T : BusinessEntityBase, new() => Db.GetAllItems<T>().FirstOrDefault();
 
@@ -128,8 +128,9 @@ namespace pelrevel.mobile.BusinessLayer
         }
 
         private static W Cached<W>(RefreshType type, string path, int key = 0) where W : BusinessEntityBase, new() => Cached(type, () => Call<W>(path), key);
+        #endregion
 
-        // ---- login, auth, session ----
+        #region Login, auth, session
 
         public static LoginDetails GetLoginDetails() => Stored<LoginDetails>();
 
@@ -189,8 +190,9 @@ namespace pelrevel.mobile.BusinessLayer
             }
             ClearSession();
         }
+        #endregion
 
-        // ---- account, config ----
+        #region Account, config
 
         /// <summary>
         /// forceExecute refreshes a stored config when RefreshManager allows it; without it a stored config
@@ -221,8 +223,9 @@ namespace pelrevel.mobile.BusinessLayer
             Post("/user/details/v1", new AccountUpdateDetails(billMediaCd, email, phone1, phone2, marketingConsent), RestService.RestMethod.Put, changes: RefreshType.UserDetails);
 
         public static MoreApp GetMoreApp() => Cached<MoreApp>(RefreshType.AlwaysRefresh, "/moreapps/v1");
+        #endregion
 
-        // ---- services ----
+        #region Services
 
         public static List<ServiceItem> GetAllServices() => Cached<ServiceItemWrapper>(RefreshType.Service, "/services/v1").Services;
 
@@ -242,8 +245,9 @@ namespace pelrevel.mobile.BusinessLayer
 
         public static ApiResponse submitBalanceTransferrable(BalanceTransfer transfer) =>
             new ApiResponse { responseCode = Post("/balance/transfer/v1", transfer, changes: new[] { RefreshType.Service, RefreshType.ServiceSingle }) };
+        #endregion
 
-        // ---- bills, usage, payments ----
+        #region Bills, usage, payments
 
         public static ObservableCollection<BillItem> GetBills() => Cached<BillItemWrapper>(RefreshType.Bills, "/bills/v1").Bills;
 
@@ -294,8 +298,9 @@ namespace pelrevel.mobile.BusinessLayer
         /// </summary>
         public static int PostHostedPayment(string orderId, decimal transAmount) =>
             Post("/payments/hosted/v1/" + Esc(orderId), new PostPayment(transAmount), extendedTimeout: true, changes: new[] { RefreshType.Payments, RefreshType.UserDetails });
+        #endregion
 
-        // ---- boost-ups ----
+        #region Boost-ups
 
         public static int PostBoostUp(string tariffCode, string tariffSx, string tariffVersion, string accessNo, bool byCredit, bool byLoyaltyPoints, string byInvoice, string productPrepaidYN) =>
             Post("/boostups/v1", new PostBoostUp(tariffCode, tariffSx, int.Parse(tariffVersion), accessNo, byCredit, productPrepaidYN, byInvoice, byLoyaltyPoints),
@@ -318,8 +323,9 @@ namespace pelrevel.mobile.BusinessLayer
             bool donorPrepaid, string donorAccessNo, string giftMessage, bool byCredit, bool storeCard) =>
             Post("/boostups/hosted/gift/v1", new HostedTopupForGifting(orderId, tariffCode, tariffSx, tariffVersion, gifteeAccessNo, byCredit, donorAccountNo, donorPrepaid,
                 donorAccessNo, giftMessage, storeCard), extendedTimeout: true, changes: new[] { RefreshType.Service, RefreshType.ServiceSingle });
+        #endregion
 
-        // ---- packages ----
+        #region Packages
 
         public static PackageDetailItemWrapper GetServiceAndPackageDetails(long packageUid) =>
             Cached<PackageDetailItemWrapper>(RefreshType.Package, "/packages/v1/" + packageUid, unchecked((int)packageUid));
@@ -330,8 +336,9 @@ namespace pelrevel.mobile.BusinessLayer
         public static int PostHostedUpfrontCharge(string orderId, long packageUid, List<ProductDetailItem> included, List<ProductDetailItem> excluded) =>
             Post("/packages/hosted/v1", new HostedChangePackageOptionsDetails(orderId, packageUid, included, excluded), extendedTimeout: true,
                 changes: new[] { RefreshType.Package, RefreshType.Service, RefreshType.ServiceSingle });
+        #endregion
 
-        // ---- issues ----
+        #region Issues
 
         /// <summary>
         /// The account's issues that are open (or closed), of the service equipUid when given, and the one
@@ -350,8 +357,9 @@ namespace pelrevel.mobile.BusinessLayer
 
         public static int ModifyIssue(long id, string relatedId, bool serviceRelated, bool statusChange, string note) =>
             Post("/issues/v1", new IssueModification(id, relatedId, serviceRelated, statusChange, note), RestService.RestMethod.Put, changes: RefreshType.Issues);
+        #endregion
 
-        // ---- network services ----
+        #region Network services
 
         public static RawResponse GetNetworkServicesForUser(string accessNo) =>
             Cached<RawResponse>(RefreshType.NetworkService, "/network/services/v1/" + Esc(accessNo), Key(accessNo));
@@ -378,13 +386,15 @@ namespace pelrevel.mobile.BusinessLayer
             RefreshManager.SetLastRefreshDateTime(refresh);
             return Post("/network/services/v1", settings, changes: RefreshType.NetworkService);
         }
+        #endregion
 
-        // ---- spend limits ----
+        #region Spend limits
 
         /// <summary>
         /// Sets the limit of one SPENDLMT balance (spendLimit null removes it).
         /// </summary>
         public static int PostSpendControl(PostSpendControl spendControl) =>
             Post("/spendcontrol/v1", spendControl, changes: new[] { RefreshType.Service, RefreshType.ServiceSingle });
+        #endregion
     }
 }
