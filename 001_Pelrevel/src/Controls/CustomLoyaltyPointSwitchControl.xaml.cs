@@ -30,9 +30,10 @@ namespace Pelrevel.Controls
         public CustomLoyaltyPointSwitchControl()
         {
             InitializeComponent();
-            // Copies the BindingContext held at construction; a later BindingContext set on this
-            // view is inherited by the container through the normal Xamarin.Forms propagation.
-            LoyaltiyControlViewContainer.BindingContext = BindingContext;
+            // Binds the container's BindingContext to this view's, so a later BindingContext set on
+            // this view reaches the container.
+            LoyaltiyControlViewContainer.SetBinding(BindableObject.BindingContextProperty,
+                new Binding(nameof(BindingContext), source: this));
         }
 
         protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
@@ -77,6 +78,7 @@ namespace Pelrevel.Controls
 
         private bool _measured;
         private bool _self;
+        private double _addedWidth;
 
 
         /// <summary>
@@ -113,7 +115,8 @@ namespace Pelrevel.Controls
                     extraWidth = (Padding.Left + Padding.Right);
                 }
                 
-                WidthRequest = width + extraWidth;
+                WidthRequest = width - _addedWidth + extraWidth;
+                _addedWidth = extraWidth;
             }
             else
             {
