@@ -20,7 +20,7 @@ namespace Pelrevel.Controls
         private void CustomWebView_Navigating(object sender, WebNavigatingEventArgs e)
         {
             // With no command bound, the event is ignored.
-            NavigatingCommand?.Execute(e);
+            ((System.Windows.Input.ICommand)GetValue(NavigatingCommandProperty))?.Execute(e);
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace Pelrevel.Controls
         /// </summary>
         private void CustomWebView_Navigated(object sender, WebNavigatedEventArgs e)
         {
-            NavigatedCommand?.Execute(e);
+            ((System.Windows.Input.ICommand)GetValue(NavigatedCommandProperty))?.Execute(e);
         }
         
         public static readonly BindableProperty NavigatingCommandProperty
