@@ -114,11 +114,11 @@ namespace Pelrevel.Controls
 
         public View GetCenterView()
         {
-            // This returns the view at index 1 whatever the current scroll is, and null when there
-            // are fewer than two items.
-            if(_carouselItems.Count > 1)
+            // This returns the view of the item currently at the centre, and null when there is
+            // no such item.
+            if(_centreItemIndex < _carouselItems.Count)
             {
-                return _carouselItems[1].View.Content;
+                return _carouselItems[_centreItemIndex].View.Content;
             }
             return null;
         }
