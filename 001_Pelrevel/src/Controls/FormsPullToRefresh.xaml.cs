@@ -91,8 +91,8 @@ namespace Pelrevel.Controls
 
         public View RefreshContent
         {
-            get { return (View)GetValue(ContentProperty); }
-            set { SetValue(ContentProperty, value); }
+            get { return (View)GetValue(RefreshContentProperty); }
+            set { SetValue(RefreshContentProperty, value); }
         }
 
         static void ContentChanged(BindableObject obj, object oldValue, object newValue)
