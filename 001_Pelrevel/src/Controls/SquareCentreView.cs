@@ -24,7 +24,7 @@ namespace Pelrevel.Controls
                 // stay on screen.
                 if (_topView != null) { _absLayout.Children.Remove(_topView);}
                 _topView = value;
-                _absLayout.Children.Add(_topView);
+                if (_topView != null) { _absLayout.Children.Add(_topView); }
                 LayoutViews();
             }
         }
@@ -35,7 +35,7 @@ namespace Pelrevel.Controls
             {
                 if (_centreView != null) { _absLayout.Children.Remove(_centreView);}
                 _centreView = value;
-                _absLayout.Children.Add(_centreView);
+                if (_centreView != null) { _absLayout.Children.Add(_centreView); }
                 LayoutViews();
             }
         }
@@ -46,7 +46,7 @@ namespace Pelrevel.Controls
             {
                 if (_bottomView != null) { _absLayout.Children.Remove(_bottomView);}
                 _bottomView = value;
-                _absLayout.Children.Add(_bottomView);
+                if (_bottomView != null) { _absLayout.Children.Add(_bottomView); }
                 LayoutViews();
             }
         }
