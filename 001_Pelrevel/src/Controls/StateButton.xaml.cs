@@ -17,7 +17,7 @@ namespace Pelrevel.Controls
         public bool StateChangeEnabled { get; set; } = true;
         /// <summary>
         /// While this is true, OnPropertyChanged skips every per-property update. Any property set
-        /// on this control during a pressed-state apply, including the whole rotation animation, is
+        /// on this control while a pressed state is being applied, up to the start of any rotation, is
         /// not pushed to the children until that property changes again.
         /// </summary>
         private bool _disablePropertyChangedEvent;
@@ -496,17 +496,20 @@ namespace Pelrevel.Controls
             {
                 return;
             }
+            Task apply;
             try
             {
-                // The finally block clears the flag even if the animation throws. Otherwise all
-                // later property updates would be ignored.
+                // The finally block clears the flag even if applying the state throws. Otherwise all
+                // later property updates would be ignored. The flag covers only the synchronous
+                // part; any rotation is awaited after it is cleared.
                 ctrl._disablePropertyChangedEvent = true;
-                await ctrl.ApplyPressedValueAsync(value);
+                apply = ctrl.ApplyPressedValueAsync(value);
             }
             finally
             {
                 ctrl._disablePropertyChangedEvent = false;
             }
+            await apply;
         }
 
         /// <summary>
