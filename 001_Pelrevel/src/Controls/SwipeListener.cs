@@ -27,8 +27,8 @@ namespace Pelrevel.Controls
             var view = (View)sender;
             switch (e.StatusType)
             {
-                // Only Started writes the stored offsets, so Running always classifies against the
-                // totals captured when the pan began.
+                // Started and Running write the stored offsets, and Completed classifies the pan by
+                // the last totals, so one drag calls one callback.
                 case GestureStatus.Started:
                     // Store the current position
                     try
@@ -42,13 +42,14 @@ namespace Pelrevel.Controls
 
                     break;
                 case GestureStatus.Running:
-
+                    translatedX = e.TotalX;
+                    translatedY = e.TotalY;
+                    break;
+                case GestureStatus.Completed:
                     // Horizontal wins only when its magnitude exceeds the vertical one; with equal
                     // magnitudes, such as (0,0), onNothingSwiped is called.
                     if (translatedX < 0 && Math.Abs(translatedX) > Math.Abs(translatedY))
                     {
-                        // Fires on every Running update, so one drag can call the callback many
-                        // times.
                         mISwipeCallback.onLeftSwipe(view);
                     }
                     else if (translatedX > 0 && translatedX > Math.Abs(translatedY))
@@ -68,9 +69,6 @@ namespace Pelrevel.Controls
                     {
                         mISwipeCallback.onNothingSwiped(view);
                     }
-                    break;
-                case GestureStatus.Completed:
-
                     break;
             }
         }
