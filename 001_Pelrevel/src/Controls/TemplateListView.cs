@@ -31,7 +31,7 @@ namespace Pelrevel.Controls
 
         void BaseListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            if (e.Item != null && ItemClickCommand != null && ItemClickCommand.CanExecute(e))
+            if (e.Item != null && ItemClickCommand != null && ItemClickCommand.CanExecute(e.Item))
             {
                 ItemClickCommand.Execute(e.Item);
                 // Clearing the selection leaves no row highlighted after the command runs.
