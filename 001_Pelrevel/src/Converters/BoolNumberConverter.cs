@@ -31,13 +31,13 @@ namespace Pelrevel.Converters
 
             if (boolValue.HasValue && boolValue.Value)
             {
-                // Single.Parse uses the device's current culture, not the culture argument. So
-                // "0.5" fails where the decimal separator is a comma.
-                return Single.Parse(colours[0]);
+                // Single.Parse uses the invariant culture, not the device's culture. So
+                // "0.5" parses even where the decimal separator is a comma.
+                return Single.Parse(colours[0], CultureInfo.InvariantCulture);
             }
             else
             {
-                return Single.Parse(colours[1]);
+                return Single.Parse(colours[1], CultureInfo.InvariantCulture);
             }
         }
 
