@@ -19,12 +19,11 @@ namespace Pelrevel.Helpers
         }
 
         /// <summary>
-        /// This returns before the write finishes. Callers can neither await it nor catch its
-        /// failure.
+        /// This blocks the calling thread until the write finishes; a failure is thrown to the caller.
         /// </summary>
-        public static async void SetAsync(string Key, string Value)
+        public static void SetAsync(string Key, string Value)
         {
-            await SecureStorage.SetAsync(Key, Value);
+            SecureStorage.SetAsync(Key, Value).GetAwaiter().GetResult();
         }
 
         public static void Remove(string Key)
