@@ -128,6 +128,9 @@ namespace Pelrevel.Tests
             Assert.Contains("You cannot send a gift to your own number.", Do("type 1 = 0831112222", "tap Continue"));
             Assert.Contains("This number cannot receive a gift.", Do("type 1 = 0800000000", "tap Continue"));
             Assert.Contains("• €10.00 | €10 Top-up", Do("tap phonebook", "answer 086 987 6543", "tap Continue"));
+            Assert.Single(Regex.Matches(Do("tap Continue"), "€10 Top-up"));
+            Assert.DoesNotContain("€10 Top-up", Do("type 1 = 0800000000", "tap Continue"));
+            Assert.Contains("• €10.00 | €10 Top-up", Do("tap phonebook", "answer 086 987 6543", "tap Continue"));
             var gift = Do("tap €10 Top-up", "type Write a message = " + new string('x', 100));
             Assert.Contains("'" + new string('x', 80) + "'", gift);
             SetCardPaymentsPaid();

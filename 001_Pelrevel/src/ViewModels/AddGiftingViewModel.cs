@@ -109,6 +109,7 @@ namespace Pelrevel.ViewModels
                 return;
             }
             IsBusy = true;
+            _gifteeService = null;
             try
             {
                 _gifteeService = BusinessManager.GetGiftService(gifteeAccessNo);
@@ -147,14 +148,15 @@ namespace Pelrevel.ViewModels
                 Crashes.TrackError(ex, properties);
             }
             #endregion
-            // _gifteeService is not cleared when the API call fails, so a service from an earlier
-            // lookup can still be listed here.
+            // IsBusy is cleared once the lookup has finished, whatever its result.
+            IsBusy = false;
+            // _gifteeService is cleared before each lookup and the list after it, so only the
+            // service from this lookup and its boosts can be listed here.
+            AvailableBoosts.Clear();
             if (_gifteeService != null && _gifteeService.AllBoostUps != null)
             {
                 foreach (var boostup in _gifteeService.AllBoostUps)
                 {
-                    // Boosts are appended without clearing the list first, so validating again
-                    // adds the same entries twice.
                     AvailableBoosts.Add(boostup);
                 }
 
@@ -163,8 +165,6 @@ namespace Pelrevel.ViewModels
                 IsBoosterListVisible = true;
                 IsBoosterContentVisible = true;
 
-                // IsBusy is cleared only when a service is returned. A null result with no
-                // exception leaves it set.
                 IsBusy = false;
                 // A prepaid giftee sees top-up products. Any other giftee sees booster products
                 // with a custom amount popup title.
