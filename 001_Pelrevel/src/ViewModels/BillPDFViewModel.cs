@@ -25,8 +25,14 @@ namespace Pelrevel.ViewModels
                 Task.Run(async () =>
                 {
                     IsViewEnabled = false;
-                    await GetBillPDF(billId);
-                    IsViewEnabled = true;
+                    try
+                    {
+                        await GetBillPDF(billId);
+                    }
+                    finally
+                    {
+                        IsViewEnabled = true;
+                    }
                 });
             });  
 
@@ -39,7 +45,7 @@ namespace Pelrevel.ViewModels
         {
             
             // Only API failures are caught and shown as a toast. Any other exception ends the
-            // background task without a message, and the view is left disabled.
+            // background task without a message.
             try
             {
                 HttpResponseMessage httpResponse = null;
