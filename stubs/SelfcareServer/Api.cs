@@ -302,7 +302,7 @@ namespace Selfcare
                 return R(Ok);
             });
 
-            // Package options: products added get a new equipment uid, products removed lose theirs; an upfront charge needs a paid card.
+            // Package options: products added get a new equipment uid, products removed lose theirs; an upfront charge needs the stored card, paid.
             int Change(Call c, bool paidUpfront)
             {
                 var products = c.User["packages"][c.B("packageUid")]?.SelectTokens("topLevelItems[*].compGroupsForProducts[*].products[*]").ToList();
@@ -311,7 +311,8 @@ namespace Selfcare
                 var removed = (c.Body["excludedProducts"] ?? new JArray()).Select(Find).ToList();
                 if (products == null || added.Concat(removed).Contains(null)) return Failed;
                 var upfront = added.SelectMany(p => p["charges"] ?? new JArray()).Where(x => (bool?)x["upfront"] == true).Sum(x => Num(x, "tariffCharge"));
-                if (upfront > 0 && !paidUpfront && (c.Body["upfrontPaymentsDetailItem"]?.Type != JTokenType.Object || !s.CardPaymentsPaid)) return Declined;
+                var card = c.Body["upfrontPaymentsDetailItem"] as JObject;
+                if (upfront > 0 && !paidUpfront && (card == null || (string)card["cardUid"] != (string)c.User["paymentCard"]?["cardUID"] || !s.CardPaymentsPaid)) return Declined;
                 added.ForEach(p => p["equipUid"] = s.NextUid++);
                 removed.ForEach(p => p["equipUid"] = 0);
                 return Ok;

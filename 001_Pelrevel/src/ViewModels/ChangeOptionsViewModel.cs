@@ -972,7 +972,7 @@ namespace Pelrevel.ViewModels
                     if (payableUpfrontCharges > 0 && IsPaymentMethodAvailable() && SelectedPaymentOption == "cardPayment")
                     {
                         upfrontPayment.billingAgreementId = paymentCard.billingAgreementId;
-                        upfrontPayment.cardUid = paymentCard.cardNo;
+                        upfrontPayment.cardUid = paymentCard.cardUID;
                         upfrontPayment.expiryDt = paymentCard.expDate;
                         upfrontPayment.paymentAmount = payableUpfrontCharges;
                     }
