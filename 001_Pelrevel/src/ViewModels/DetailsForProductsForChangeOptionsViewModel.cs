@@ -200,9 +200,9 @@ namespace Pelrevel.ViewModels
 
                     if (model.pkgRuleUid != -1 && model.pkgRuleUid == this.pkgRuleUid)
                     {
-                        // Nothing is removed or checked for duplicates first, so repeated calls
-                        // can add the same product again.
-                        ChangeOptionsViewModel.SelectedProducts.Add(model);
+                        // Products already in the list are not added again.
+                        if (!ChangeOptionsViewModel.SelectedProducts.Contains(model))
+                            ChangeOptionsViewModel.SelectedProducts.Add(model);
                     }
                 }
             }
