@@ -67,6 +67,7 @@ namespace Pelrevel.ViewModels
             // -1 means suspended service and is also the value left when the call throws, so the
             // caller cannot tell the two apart from the return value.
             int resultCode = -1;
+            bool callFailed = false;
             try
             {
                 //Call the API and check for the Result
@@ -86,16 +87,16 @@ namespace Pelrevel.ViewModels
             }
             catch (ApiCallFailedException)
             {
+                callFailed = true;
                 DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.ApplyProvisioningError, MessageType.Info);
             }
 
             //If the result is -1 -> terminated service
-            if (resultCode == -1)
+            if (resultCode == -1 && !callFailed)
             {
 
-                // Runs outside the try, so it also fires when the API call throws before
-                // resultCode is set. A thrown ApiCallFailedException therefore shows both the
-                // error toast and the suspension toast.
+                // Runs outside the try but is skipped when the API call throws, so a thrown
+                // ApiCallFailedException shows only the error toast.
                 DependencyService.Get<IDisplayMessage>().ShowToastMessage(AppResources.ApplyProvisioningSuspensionMsg, MessageType.Info);
             }
             return resultCode;
