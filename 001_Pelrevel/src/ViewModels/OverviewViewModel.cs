@@ -31,6 +31,7 @@ namespace Pelrevel.ViewModels
         private readonly INavigation _navigation;
         private BalanceItem _centreBalanceItem;
         private bool giftingVisible;
+        private bool _giftingSubscribed;
         public bool _isBeforeFirstBill;
         private bool _topupButtonVisible;
         private bool _outstandingValueVisible;
@@ -118,7 +119,7 @@ namespace Pelrevel.ViewModels
                                 // On iOS, the scheme of the app URL is replaced with the store
                                 // schema and the text after the first colon is kept.
                                 var values = PromotedAppItem.iOS.appUrl.Split(new char[] { ':' });
-                                if (values.Length > 0)
+                                if (values.Length > 1)
                                 {
                                     appPkg = values[0].Replace(values[0], Constants.AppStoreSchema) + values[1];
                                 }
@@ -608,18 +609,24 @@ namespace Pelrevel.ViewModels
                     {
                     }
 
-                    if (_billSummaryEnabled)
+                    try
                     {
-                        var bills = BusinessManager.GetBills();
-                        // An empty bill list means the subscriber has not yet been billed.
-                        IsBeforeFirstBill = bills.Count == 0;
-                        SetupOutstandingAmount();
-                    }
+                        if (_billSummaryEnabled)
+                        {
+                            var bills = BusinessManager.GetBills();
+                            // An empty bill list means the subscriber has not yet been billed.
+                            IsBeforeFirstBill = bills.Count == 0;
+                            SetupOutstandingAmount();
+                        }
 
-                    SetupAccountType();
-                    SetupGifting();
+                        SetupAccountType();
+                        SetupGifting();
                     
-                    RefreshText = RefreshManager.GetLastRefreshStringFormatted(RefreshType.ServiceSingle);
+                        RefreshText = RefreshManager.GetLastRefreshStringFormatted(RefreshType.ServiceSingle);
+                    }
+                    catch (Exception e)
+                    {
+                    }
                     IsBusy = false;
                 }
                 else
@@ -803,10 +810,14 @@ namespace Pelrevel.ViewModels
                
                // The gifting page can also be opened by a messenger message, not only by the
                // command below.
+               if (!_giftingSubscribed)
+               {
+               _giftingSubscribed = true;
                MessagingCenter.Subscribe<string>(AppResources.Gifting, AppResources.Gifting, (sender) =>
                 {
                     _navigation.PushAsync(new AddGiftingToBooster(this, PrimaryServiceItem));
                 });
+               }
 
                   // The gifting banner is shown only when the banner-image setting is "Y". The
                   // command is created either way.
