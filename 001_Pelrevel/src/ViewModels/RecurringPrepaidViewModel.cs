@@ -223,6 +223,11 @@ namespace Pelrevel.ViewModels
                         string exceptionInfo = " (" + (int)val.StatusCode + ")";
                     }
                 }
+                string failureMessage = type == ItemType.RestartPlan ? AppResources.RestartPlanFailure : (Intent ? AppResources.StartRenewalFailure : AppResources.StopRenewalFailure);
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    DependencyService.Get<IDisplayMessage>().ShowToastMessage(failureMessage, pelrevel.mobile.Message.MessageType.Error);
+                });
             }
             return responseCode;
         }
