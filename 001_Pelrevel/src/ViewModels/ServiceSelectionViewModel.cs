@@ -130,9 +130,9 @@ namespace Pelrevel.ViewModels
 
 	
 		/// <summary>
-		/// Returns true only when the tapped service differs from the primary one. The clearing,
-		/// login and tab rebuild are posted to the main thread, not awaited, so they can still be
-		/// pending when this returns.
+		/// Returns true only when the tapped service differs from the primary one. The clearing
+		/// and tab rebuild are posted to the main thread, not awaited, so they can still be
+		/// pending when this returns. The login runs on the main thread and is awaited.
 		/// </summary>
 		public async Task<bool> RefreshPagesonServiceChangeAsync(ServiceSelectionCellViewModel selectedService)
 		{
@@ -173,10 +173,8 @@ namespace Pelrevel.ViewModels
 
 
 					// Queued after the clearing step so the login starts from cleared state.
-					Device.BeginInvokeOnMainThread(() =>
-					{
-					       LoginManager.Login(login.Username, login.Password, selectedService.AccessNo);
-					});
+					await Device.InvokeOnMainThreadAsync(() =>
+					       LoginManager.Login(login.Username, login.Password, selectedService.AccessNo));
 
 
 					Device.BeginInvokeOnMainThread(() =>
