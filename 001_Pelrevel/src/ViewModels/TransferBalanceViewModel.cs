@@ -331,7 +331,7 @@ namespace Pelrevel.ViewModels
                 // leaves the remaining setup undone.
                 string value = new string(balanceItem.FormattedInitialValue.Where(c => char.IsDigit(c) || c == '.').ToArray());
                 this.BalanceTypeValue = balanceItem.UnitSystemCd;
-                MaxTransferableValue = TransferValue = Double.Parse(value);
+                MaxTransferableValue = TransferValue = Double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
                 TransferableText = balanceItem.FormattedInitialValue.Replace(',', '\0');
 
                 this.BalanceDefinitionId = balanceItem.BalanceDefinitionId;
