@@ -1202,7 +1202,7 @@ namespace Pelrevel.ViewModels
                 NoOfFiltersApplied += 1;
             }
 
-            if (FilterOrigin != null && FilterOrigin.Text != "All")
+            if (FilterOrigin != null && FilterOrigin.Text != "All" && FilterOrigin.Text != AppResources.All)
             {
                 NoOfFiltersApplied += 1;
             }
@@ -1337,8 +1337,8 @@ namespace Pelrevel.ViewModels
             StringBuilder filters = new StringBuilder();
             // Dates go out as day/month/year, e.g. 5 March 2024 becomes "&startDate=05/03/2024".
             // Either bound may be sent alone; a null bound adds nothing.
-            filters.Append(FilterStartDate == null ? "" : "&startDate=" + FilterStartDate?.ToString("dd/MM/yyyy"));
-            filters.Append(FilterEndDate == null ? "" : "&endDate=" + FilterEndDate?.ToString("dd/MM/yyyy"));
+            filters.Append(FilterStartDate == null ? "" : "&startDate=" + FilterStartDate?.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture));
+            filters.Append(FilterEndDate == null ? "" : "&endDate=" + FilterEndDate?.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture));
 
             if (FilterRoaming)
             {
@@ -1368,11 +1368,11 @@ namespace Pelrevel.ViewModels
                 filters.Append("&homeOnly=" + FilterHome);
             }
 
-            // Origin is compared with the literal "All", not with AppResources.All. Destination is
+            // Origin is compared with both the literal "All" and AppResources.All. Destination is
             // sent only when it is exactly the empty string's opposite; a null FilterDestination
             // would still be appended.
-            filters.Append((FilterOrigin == null || FilterOrigin.Text == "All") ? "" : "&origin=" + FilterOrigin.Text);
-            filters.Append(FilterDestination == "" ? "" : "&destination=" + FilterDestination);
+            filters.Append((FilterOrigin == null || FilterOrigin.Text == "All" || FilterOrigin.Text == AppResources.All) ? "" : "&origin=" + Uri.EscapeDataString(FilterOrigin.Text));
+            filters.Append(FilterDestination == "" ? "" : "&destination=" + Uri.EscapeDataString(FilterDestination ?? ""));
 
             return filters.ToString();
         }
@@ -1617,11 +1617,10 @@ namespace Pelrevel.ViewModels
                 allorigin.Add(origin);
             }
             var test = allorigin.Where(origin => origin.Text.ToUpper().Contains(SearchedText.ToUpper()));
-            // This index assumes at least two origins. With one or none it throws
-            // ArgumentOutOfRangeException, and the "All" tick is taken from the first real origin.
+            // The "All" tick follows whether no specific service is chosen.
             // The query is deferred, so it reads allorigin only after CurrentOrigins has been
             // cleared, which is why it uses a copy.
-            var val = CurrentOrigins[1].IsOptionSelected;
+            var val = FilterOrigin == null || FilterOrigin.Text == AppResources.All;
             CurrentOrigins.Clear();
             CurrentOrigins.Add(new RadioCheckOptionViewModel(PerformChangeOrigin) { Text = AppResources.All, IsOptionSelected = val });
             foreach (var origin in test)
