@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using pelrevel.mobile.BusinessLayer;
 using Pelrevel.ResX;
 using Pelrevel.ViewModels;
@@ -35,7 +36,7 @@ namespace Pelrevel.Views {
                     await DisplayAlert(AppResources.BoostUnsuccessful, arg, AppResources.Okay);
                     await Navigation.PopAsync();
                 });
-            });
+            }, _model);
 
             MessagingCenter.Subscribe<AddBoosterViewModel, string>(this, "TopUp Unsuccessful", (sender, arg) =>
             {
@@ -44,7 +45,7 @@ namespace Pelrevel.Views {
                     await DisplayAlert(AppResources.TopUpUnsuccessful, arg, AppResources.Okay);
                     await Navigation.PopAsync();
                 });
-            });
+            }, _model);
         }
 
         protected async override void OnAppearing()
@@ -56,8 +57,9 @@ namespace Pelrevel.Views {
         }
 
         protected override void OnDisappearing(){
-            // Once the Done button is showing, disappearing also pops this page.
-            if(_model.IsBackVisible) {
+            // Once the Done button is showing, disappearing also pops this page if it is still on the stack.
+            if(_model.IsBackVisible && Navigation.NavigationStack.Contains(this)) {
+                base.OnDisappearing();
                 Navigation.PopAsync();
             } else {
                 base.OnDisappearing();
