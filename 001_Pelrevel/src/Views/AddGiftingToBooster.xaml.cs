@@ -1,6 +1,7 @@
 using Pelrevel.Controls;
 using Pelrevel.ViewModels;
 using System;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -39,9 +40,9 @@ namespace Pelrevel.Views
 
         protected override void OnDisappearing()
         {
-            // When the Done button is showing, leaving the page also pops it off the navigation
-            // stack, and base handling is skipped in that case.
-            if (_model.IsBackVisible)
+            // When the Done button is showing and the page is still on the navigation stack, leaving
+            // the page also pops it off the stack, and base handling is skipped in that case.
+            if (_model.IsBackVisible && Navigation.NavigationStack.Contains(this))
             {
                 Navigation.PopAsync();
             }
