@@ -30,8 +30,9 @@ namespace Pelrevel.Views.ContentViews
             set
             {
                 SetValue(ResponderProperty, value);
-                // Setting Author to null throws here, because the value is read back after
-                // SetValue.
+                // A null Author leaves the icon and name as they were, as OnPropertyChanged does.
+                if (Author == null)
+                    return;
                 ResponderIcon.CircularResource = Author.Initial.ToString();
                 ResponderIcon.CircularFillColour = Author.IconColor;
                 NameLabel.Text = Author.Name;
@@ -45,12 +46,12 @@ namespace Pelrevel.Views.ContentViews
             // Bindings set the value through SetValue, which bypasses the Author setter. This
             // handler updates the icon and name in that case. The null checks cover changes made
             // before InitializeComponent creates the named elements.
-            if (ResponderIcon != null && propertyName == ReplyView.ResponderProperty.PropertyName)
+            if (ResponderIcon != null && Author != null && propertyName == ReplyView.ResponderProperty.PropertyName)
             {
                 ResponderIcon.CircularResource = Author.Initial.ToString();
                 ResponderIcon.CircularFillColour = Author.IconColor;
             }
-            if (NameLabel != null && propertyName == ReplyView.ResponderProperty.PropertyName)
+            if (NameLabel != null && Author != null && propertyName == ReplyView.ResponderProperty.PropertyName)
             {
                 NameLabel.Text = Author.Name;
             }
