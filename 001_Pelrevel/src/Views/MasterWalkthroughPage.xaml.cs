@@ -169,7 +169,13 @@ namespace Pelrevel.Views
         public void SkipItem()
         {
             _currentItem++;
-            // No bounds check: skipping from the last item indexes past the list and throws.
+            // Skipping from the last item ends the walkthrough.
+            if (_currentItem >= _fullWalkthoughItemList.Count)
+            {
+                PopWalkthroughPage();
+                Navigation.PopModalAsync();
+                return;
+            }
             _walkthroughOverlayPage.Draw(_fullWalkthoughItemList[_currentItem], _currentItem, _fullWalkthoughItemList.Count);
         }
 
