@@ -49,6 +49,8 @@ namespace Pelrevel.Views
                 // Launching apps and opening URLs is done on the main thread.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
+                  try
+                  {
                     // Android launches by package name, iOS by the app's URL scheme.
                     string schema = Device.RuntimePlatform == Device.Android ? data.android.packageName : data.iOS.appUrl;
                     bool appLaunched = DependencyService.Get<IAppHandler>().LaunchApp(schema);
@@ -60,7 +62,7 @@ namespace Pelrevel.Views
                             // Only the part after the first colon is kept; the scheme before it is
                             // replaced by Constants.AppStoreSchema to form the store link.
                             string[] url_array = data.iOS.appUrl.Split(':');
-                            if (url_array != null && url_array.Length > 0)
+                            if (url_array != null && url_array.Length > 1)
                                 url = url_array[0].Replace(url_array[0], Constants.AppStoreSchema) + url_array[1];
                         }
                         else
@@ -70,6 +72,8 @@ namespace Pelrevel.Views
                         }
                         await Launcher.OpenAsync(new Uri(url));
                     }
+                  }
+                  catch (Exception) { }
                 });
 
                 
