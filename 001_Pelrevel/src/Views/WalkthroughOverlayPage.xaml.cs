@@ -105,10 +105,13 @@ namespace Pelrevel.Views
                     // view has real bounds, and this pass stops here.
                     if ((walkthroughItem as WalkthroughItem).View.Height == -1 || (walkthroughItem as WalkthroughItem).View.Width == -1)
 					{
-						(walkthroughItem as WalkthroughItem).View.SizeChanged += (object sender, EventArgs args) =>
+						EventHandler sizeChangedHandler = null;
+						sizeChangedHandler = (object sender, EventArgs args) =>
 						{
+							(walkthroughItem as WalkthroughItem).View.SizeChanged -= sizeChangedHandler;
 							Draw(walkthroughItem, item, all);
 						};
+						(walkthroughItem as WalkthroughItem).View.SizeChanged += sizeChangedHandler;
                         return;
 					}
 	                Handler.RedrawMask(walkthroughItem as WalkthroughItem);
