@@ -167,7 +167,7 @@ namespace pelrevel.mobile.BusinessLayer
                     // Mixed case: every unexpired instance counts in full. An expired one counts
                     // if it still holds value or lies inside the FromDt/ToDt window computed here.
                     var minFrom = balanceInstances.Min(balanceInstance => balanceInstance.FromDt);
-                    var maxTo = balanceInstances.Min(balanceInstance => balanceInstance.ToDt);
+                    var maxTo = balanceInstances.Max(balanceInstance => balanceInstance.ToDt);
 
                     var balanceInstancesThatAreNotExpired = balanceInstances
                         .Where(balanceInstance => !balanceInstance.ExpireFlag)
