@@ -63,7 +63,7 @@ namespace pelrevel.mobile.BusinessLayer
             try
             {
                 AuthServicesList authServices = GetServicesForUser(username, password);
-                List<AuthService> authServiceList = authServices.AuthServices;
+                List<AuthService> authServiceList = authServices?.AuthServices;
                 var firstService = authServiceList?.Count > 0 ? authServiceList[0] : null;
 
                 if (firstService != null)
@@ -73,7 +73,7 @@ namespace pelrevel.mobile.BusinessLayer
                 }
                 else
                 {
-                    return new LoginResult { LockOutSeconds = authServices.LockOutSeconds, StatusCode = (authServices.LockOutSeconds > 0) ? 461 : 462, Username = username };
+                    return new LoginResult { LockOutSeconds = authServices?.LockOutSeconds ?? 0, StatusCode = ((authServices?.LockOutSeconds ?? 0) > 0) ? 461 : 462, Username = username };
                 }
             }
             catch (ApiCallFailedException ex)
@@ -96,6 +96,10 @@ namespace pelrevel.mobile.BusinessLayer
         public static int Login(string username, string password, string accessNumber)
         {
             Auth mAuth = VerifyLoginAsyncRestCall(username.ToLowerInvariant(), password, accessNumber);
+            if (mAuth == null)
+            {
+                return 477;
+            }
             if (mAuth.statusCode == 200)
             {
                 //Remove any existing Login details first, this stops conflict
