@@ -22,8 +22,8 @@ namespace pelrevel.mobile.BusinessLayer.Model
         public string CurrentValue
         {
             get => currentValue;
-            // IsTrue is set by substring match rather than equality. For example, "on" sets IsTrue
-            // if any comma-separated enabling key contains "on". Null or empty always clears
+            // IsTrue is set when the value equals one of the comma-separated enabling keys,
+            // ignoring case. Null or empty always clears
             // IsTrue.
             set
             {
@@ -35,7 +35,7 @@ namespace pelrevel.mobile.BusinessLayer.Model
                 else
                 {
                     var enablingKeys = Constants.SwitchUIControlEnablingKeys;
-                    IsTrue = enablingKeys != null && enablingKeys.Split(',').Where(x => x.Contains(currentValue.ToLower())).Count() > 0 ? true : false;
+                    IsTrue = enablingKeys != null && enablingKeys.Split(',').Where(x => string.Equals(x.Trim(), currentValue.Trim(), StringComparison.OrdinalIgnoreCase)).Count() > 0 ? true : false;
                 }
             }
         }
