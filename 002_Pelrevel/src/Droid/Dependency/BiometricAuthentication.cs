@@ -26,8 +26,8 @@ namespace Pelrevel.Droid.Dependency
     {
         public void Authenticate(string Title, string Description, string CancelButtonText)
         {
-            // Uses a newly constructed MainActivity rather than the running activity instance.
-            MainActivity mainActivity = new MainActivity();
+            // Uses the running MainActivity instance.
+            MainActivity mainActivity = (MainActivity)CrossCurrentActivity.Current.Activity;
             mainActivity.authenticateWithBiometrics(Title,Description,CancelButtonText);
         }
 
