@@ -241,7 +241,8 @@ namespace Pelrevel.Droid
 
         /// <summary>
         /// On API 21 to 23 this opens security settings with request code 18; from API 24 it opens
-        /// biometric enrolment with request code 10.
+        /// biometric enrolment with request code 10, or security settings with request code 18
+        /// when enrolment is unavailable.
         /// </summary>
         public void checkAPILevelAndProceed()
         {
@@ -255,10 +256,14 @@ namespace Pelrevel.Droid
                 Intent intent = biometricsEnrollIntent();
                 global::Android.Content.PM.ResolveInfo resolveInfo = PackageManager.ResolveActivity(intent, PackageInfoFlags.Activities);
                 // Enrolment is started only if some activity resolves the intent; otherwise
-                // nothing happens.
+                // security settings are opened.
                 if (resolveInfo != null)
                 {
                     StartActivityForResult(intent, 10);
+                }
+                else
+                {
+                    StartActivityForResult(setUpDeviceLockInAPIBelow23Intent(), 18);
                 }
 
             }
@@ -381,12 +386,12 @@ namespace Pelrevel.Droid
                 .SetNegativeButtonText(CancelButtonText)
                 .Build();
 
-            // On API 21 to 23 with a secure keyguard the user is sent to security settings and no
-            // prompt is shown; the prompt is shown only when the keyguard is not secure.
+            // On API 21 to 23 without a secure keyguard the user is sent to security settings and no
+            // prompt is shown; the prompt is shown only when the keyguard is secure.
             if ((int)Android.OS.Build.VERSION.SdkInt >= 21 && (int)Android.OS.Build.VERSION.SdkInt < 24)
             {
                 keyguardManager = (Android.App.KeyguardManager)GetSystemService(Context.KeyguardService);
-                if (keyguardManager.IsKeyguardSecure)
+                if (!keyguardManager.IsKeyguardSecure)
                 {
                     StartActivityForResult(setUpDeviceLockInAPIBelow23Intent(), 18);
                 }
