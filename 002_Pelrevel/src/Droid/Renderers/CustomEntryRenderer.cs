@@ -46,7 +46,7 @@ namespace Pelrevel.Droid.Renderers
                         }
                         // Tints whatever background the control has, the curved resource or its
                         // default one.
-                        Control.Background.SetColorFilter(new BlendModeColorFilter(Ele.BackgroundTintColor.ToAndroid(), BlendMode.Lighten));
+                        Control.Background.SetColorFilter(new PorterDuffColorFilter(Ele.BackgroundTintColor.ToAndroid(), PorterDuff.Mode.Lighten));
 
                     }
                     else
