@@ -48,7 +48,10 @@ namespace Pelrevel.Droid.Renderers
                 SetNativeControl(new ImageView(Context));
             }
 
-            UpdateBitmap(e.OldElement);
+            if (e.NewElement != null)
+            {
+                UpdateBitmap(e.OldElement);
+            }
         }
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
