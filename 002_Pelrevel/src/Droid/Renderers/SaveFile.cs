@@ -178,6 +178,10 @@ namespace Pelrevel.Droid.Renderers
             {
                 Toast.MakeText(Android.App.Application.Context, ResX.AppResources.NoAppsToOpenFile, ToastLength.Short).Show();
             }
+            catch (ActivityNotFoundException)
+            {
+                Toast.MakeText(Android.App.Application.Context, ResX.AppResources.NoAppsToOpenFile, ToastLength.Short).Show();
+            }
         }
     }
 }
