@@ -91,13 +91,13 @@ namespace Pelrevel.Controls
             {
                 ParamDef action = (sender as View).BindingContext as ParamDef;
 
-                // With no current value, this takes the last reference item whose lowercased value
-                // is not contained in any enabling key. That is the "off" value of the list.
+                // With no current value, this takes the last reference item whose value equals no
+                // enabling key, ignoring case. That is the "off" value of the list.
                 if (string.IsNullOrEmpty(action.CurrentValue))
                 {
                     foreach (var item in action.ReferenceDataTypeList)
                     {
-                        if (!(Constants.SwitchUIControlEnablingKeys?.Split(',').Where(x => x.Contains(item.Value.ToLower())).Count() > 0))
+                        if (!(Constants.SwitchUIControlEnablingKeys?.Split(',').Where(x => string.Equals(x.Trim(), item.Value.Trim(), StringComparison.OrdinalIgnoreCase)).Count() > 0))
                         {
                             action.CurrentValue = item.Value;
                         }
@@ -144,10 +144,9 @@ namespace Pelrevel.Controls
         /// <returns>Returns boolean value.</returns>
         private bool KeyCheck(string currenValue)
         {
-            // Matching is by substring against each comma-separated key, so a value that is part
-            // of a longer key also counts as enabling. This returns false when the key list is
-            // null.
-            return Constants.SwitchUIControlEnablingKeys?.Split(',').Where(x => x.Contains(currenValue)).Count() > 0 ? true : false;
+            // The value must equal one of the comma-separated keys, ignoring case, as in
+            // ParamDef.CurrentValue. This returns false when the key list is null.
+            return Constants.SwitchUIControlEnablingKeys?.Split(',').Where(x => string.Equals(x.Trim(), currenValue.Trim(), StringComparison.OrdinalIgnoreCase)).Count() > 0 ? true : false;
         }
 
         /// <summary>
