@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using Pelrevel.Helpers;
 using Xamarin.Forms;
 
 namespace Pelrevel.Behaviors
@@ -47,7 +48,7 @@ namespace Pelrevel.Behaviors
             element.Opacity = From;
             if (element.IsVisible)
             {
-                element.FadeTo(To, 250);
+                element.FadeTo(To, Constants.FadeLength);
             }
         }
     }

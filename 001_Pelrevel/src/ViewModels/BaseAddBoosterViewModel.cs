@@ -725,7 +725,7 @@ namespace Pelrevel.ViewModels
 
                 // Inside the catch, statusCode still holds the value it had before the failed
                 // call.
-                if (byCredit && statusCode == 1000)
+                if (byCredit && statusCode == Constants.ResponseCodeInsufficientCredit)
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -759,7 +759,7 @@ namespace Pelrevel.ViewModels
                 MakePaymentButtonEnabled = true;
                 IsPopupVisible = false;
 
-                if (byCredit && statusCode == 1000)
+                if (byCredit && statusCode == Constants.ResponseCodeInsufficientCredit)
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {

@@ -9,6 +9,7 @@ using Pelrevel.BusinessLayer.Model;
 using pelrevel.mobile;
 using pelrevel.mobile.BusinessLayer;
 using pelrevel.mobile.BusinessLayer.Model;
+using Pelrevel.Helpers;
 using Pelrevel.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -326,7 +327,7 @@ namespace Pelrevel.ViewModels
                 paymentCard = BusinessManager.GetPaymentCard();
                 // A stored card counts only when its cardUID is non-empty and differs from the
                 // sentinel value checked here; otherwise the card label is blanked.
-                if (!String.IsNullOrEmpty(paymentCard?.cardUID) && paymentCard?.cardUID != "-256")
+                if (!String.IsNullOrEmpty(paymentCard?.cardUID) && paymentCard?.cardUID != Constants.UID_ON_API_FAILURE_STR)
                 {
                     if (paymentCard.cardNo.Contains("**"))
                     {

@@ -2,6 +2,7 @@ using pelrevel.mobile;
 using System;
 using pelrevel.mobile.BusinessLayer;
 using pelrevel.mobile.BusinessLayer.Model;
+using Pelrevel.Helpers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -178,7 +179,7 @@ namespace Pelrevel.ViewModels
         /// </summary>
         public void PaymentCardDisplay(string offlineMessage)
         {
-            if (paymentCard != null && paymentCard.cardUID == "-256")
+            if (paymentCard != null && paymentCard.cardUID == Constants.UID_ON_API_FAILURE_STR)
             {
                 ShowPaymentCard = false;
                 ShowNoPaymentMethodText = false;
@@ -223,7 +224,7 @@ namespace Pelrevel.ViewModels
             if (!string.IsNullOrEmpty(paymentCard?.cardUID))
             {
                 // The "-256" sentinel leaves the expiry, number and logo at their previous values.
-                if (paymentCard.cardUID != "-256")
+                if (paymentCard.cardUID != Constants.UID_ON_API_FAILURE_STR)
                 {
                     if (!string.IsNullOrEmpty(paymentCard.expDate))
                     {
