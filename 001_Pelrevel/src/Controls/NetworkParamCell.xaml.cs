@@ -119,8 +119,7 @@ namespace Pelrevel.Controls
                         // DefaultIfEmpty supplies item 0. A value missing from the list also
                         // yields item 0.
                         string previous = action.CurrentValue;
-                        string ss = action.ReferenceDataTypeList.SkipWhile(x => x.Value != action.CurrentValue).Skip(1).DefaultIfEmpty(action.ReferenceDataTypeList[0]).FirstOrDefault().Value;
-                        action.CurrentValue = ss;
+                        action.CurrentValue = action.ReferenceDataTypeList.SkipWhile(x => x.Value != action.CurrentValue).Skip(1).DefaultIfEmpty(action.ReferenceDataTypeList[0]).FirstOrDefault().Value;
 
                         // Any non-zero result from the update counts as failure.
                         if (this.network.UpdateNeworkSetting(node) != 0)

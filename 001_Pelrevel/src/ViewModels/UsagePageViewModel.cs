@@ -1346,22 +1346,22 @@ namespace Pelrevel.ViewModels
                 // "&roamingOnly=True". The else-if means homeOnly is never sent alongside
                 // roamingOnly.
                 filters.Append("&roamingOnly=" + FilterRoaming);
-                var temp = new StringBuilder();
+                var countryCodes = new StringBuilder();
                 foreach (var country in FilterCountries)
                 {
                     if (country == FilterCountries.First())
                     {
-                        temp.Append(country.CountryCode);
+                        countryCodes.Append(country.CountryCode);
                     }
                     else
                     {
-                        temp.Append("," + country.CountryCode);
+                        countryCodes.Append("," + country.CountryCode);
                     }
                 }
                 // The country list is sent only when the first entry in FilterCountries is not the
                 // "All" option, so a roaming filter that still holds "All" sends roamingOnly
                 // alone. For codes GB and FR the result is "&country=GB,FR".
-                filters.Append((FilterCountries.Count > 0 && FilterCountries[0].Text != AppResources.All) ? "&country=" + temp.ToString() : "");
+                filters.Append((FilterCountries.Count > 0 && FilterCountries[0].Text != AppResources.All) ? "&country=" + countryCodes.ToString() : "");
             }
             else if (FilterHome)
             {
@@ -1568,8 +1568,7 @@ namespace Pelrevel.ViewModels
                     // header row.
                     if ((item as UsageDataViewModel).BalanceType.Equals(tab.Type) && item as UsageDataViewModel == tab.Items[tab.Items.Count - 1])
                     {
-                        var temp = new KeyValuePair<string, string>(tab.Type, tab.Title);
-                        await SetUpTabItemList(temp, tab, IsFiltered, tab.Items.Count - 1, clearItems: false);
+                        await SetUpTabItemList(new KeyValuePair<string, string>(tab.Type, tab.Title), tab, IsFiltered, tab.Items.Count - 1, clearItems: false);
                     }
                 }
                 
@@ -1616,14 +1615,14 @@ namespace Pelrevel.ViewModels
             {
                 allorigin.Add(origin);
             }
-            var test = allorigin.Where(origin => origin.Text.ToUpper().Contains(SearchedText.ToUpper()));
+            var matchingOrigins = allorigin.Where(origin => origin.Text.ToUpper().Contains(SearchedText.ToUpper()));
             // The "All" tick follows whether no specific service is chosen.
             // The query is deferred, so it reads allorigin only after CurrentOrigins has been
             // cleared, which is why it uses a copy.
             var val = FilterOrigin == null || FilterOrigin.Text == AppResources.All;
             CurrentOrigins.Clear();
             CurrentOrigins.Add(new RadioCheckOptionViewModel(PerformChangeOrigin) { Text = AppResources.All, IsOptionSelected = val });
-            foreach (var origin in test)
+            foreach (var origin in matchingOrigins)
             {
                 CurrentOrigins.Add(origin);
             }
