@@ -67,8 +67,8 @@ namespace Pelrevel.Headless
         /// </summary>
         public static void CheckBiometrics()
         {
-            SecureStorageHelper.SetAsync(Constants.BiometricAvailable, "true");
-            SecureStorageHelper.SetAsync(Constants.BiometricNonEnrolled, "false");
+            SecureStorageHelper.Set(Constants.BiometricAvailable, "true");
+            SecureStorageHelper.Set(Constants.BiometricNonEnrolled, "false");
         }
     }
 
@@ -148,7 +148,7 @@ namespace Pelrevel.Headless
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         if (sent == BiometricAuthType.Success || sent == BiometricAuthType.Failed)
-                            SecureStorageHelper.SetAsync(Constants.IsBiometricAuthenticate, sent == BiometricAuthType.Success ? "true" : "false");
+                            SecureStorageHelper.Set(Constants.IsBiometricAuthenticate, sent == BiometricAuthType.Success ? "true" : "false");
                         MessagingCenter.Send<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata, sent);
                     });
                 }

@@ -21,7 +21,7 @@ namespace Pelrevel.Helpers
         /// <summary>
         /// This blocks the calling thread until the write finishes; a failure is thrown to the caller.
         /// </summary>
-        public static void SetAsync(string Key, string Value)
+        public static void Set(string Key, string Value)
         {
             SecureStorage.SetAsync(Key, Value).GetAwaiter().GetResult();
         }

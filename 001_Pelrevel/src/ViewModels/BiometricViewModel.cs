@@ -83,16 +83,16 @@ namespace Pelrevel.ViewModels
                     switch (args)
                     {
                         case BiometricAuthType.Success:
-                            SecureStorageHelper.SetAsync(Constants.IsBiometricAuthenticate, "true");
+                            SecureStorageHelper.Set(Constants.IsBiometricAuthenticate, "true");
                             break;
 
                         case BiometricAuthType.Failed:
-                            SecureStorageHelper.SetAsync(Constants.IsBiometricAuthenticate, "false");
+                            SecureStorageHelper.Set(Constants.IsBiometricAuthenticate, "false");
                             break;
                         
                         case BiometricAuthType.CancelledByUser:
                         case BiometricAuthType.Cancelled:
-                            SecureStorageHelper.SetAsync(Constants.IsBiometricAuthenticate, "false");
+                            SecureStorageHelper.Set(Constants.IsBiometricAuthenticate, "false");
                             break;
                     }
                     
@@ -103,12 +103,12 @@ namespace Pelrevel.ViewModels
                         IsFirstTimeLogin = false;
                         // Unsubscribes only on success, before enabling biometrics and going home.
                         MessagingCenter.Unsubscribe<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata);
-                        SecureStorageHelper.SetAsync(Constants.BiometricEnable, "true");
+                        SecureStorageHelper.Set(Constants.BiometricEnable, "true");
                         App.GoToHomePage();
                     }
                     else
                     {
-                        SecureStorageHelper.SetAsync(Constants.BiometricEnable, "false");
+                        SecureStorageHelper.Set(Constants.BiometricEnable, "false");
                     }
 
                 });
@@ -140,8 +140,8 @@ namespace Pelrevel.ViewModels
                switch (args)
                {
                    case BiometricAuthType.Success:
-                       SecureStorageHelper.SetAsync(Constants.IsBiometricAuthenticate, "true");
-                       SecureStorageHelper.SetAsync(Constants.IsUserLoggedOut, "false");
+                       SecureStorageHelper.Set(Constants.IsBiometricAuthenticate, "true");
+                       SecureStorageHelper.Set(Constants.IsUserLoggedOut, "false");
                        Logger.Info("PelrevelApp", "BiometricViewmodel-Auth Success from biometric prompt for login");
                        Logger.Info("PelrevelApp", "*When user is logged out and biometric is enable*");
                        // An expired session needs a token refresh, requested by message, instead
@@ -161,7 +161,7 @@ namespace Pelrevel.ViewModels
                        break;
 
                    case BiometricAuthType.Failed:
-                       SecureStorageHelper.SetAsync(Constants.IsBiometricAuthenticate, "false");
+                       SecureStorageHelper.Set(Constants.IsBiometricAuthenticate, "false");
                        IsBusy = false;
                        break;
                    // A system cancel returns to the login page with true; a user cancel below
@@ -173,7 +173,7 @@ namespace Pelrevel.ViewModels
                        });
                        break;
                    case BiometricAuthType.CancelledByUser:
-                       SecureStorageHelper.SetAsync(Constants.IsBiometricAuthenticate, "false");
+                       SecureStorageHelper.Set(Constants.IsBiometricAuthenticate, "false");
                        IsBusy = false;
                        // With Keycloak sign-in enabled, a user cancel ends the Keycloak session
                        // instead of only opening the login page.

@@ -131,12 +131,12 @@ namespace Pelrevel.ViewModels
         /// </summary>
         public static void GoHomeAfterSignIn(string username)
         {
-            SecureStorageHelper.SetAsync(Constants.IsUserLoggedOut, "false");
+            SecureStorageHelper.Set(Constants.IsUserLoggedOut, "false");
             App.CurrentApp.NotificationsManager.Enable(username, BusinessManager.GetPersonalDetails());
             if (CoreSettings.Current.FuncSwitchBiometricOnOff.Equals("On") && SecureStorageHelper.GetAsBool(Constants.BiometricAvailable)
                 && !SecureStorageHelper.GetAsBool(Constants.BiometricEnable))
             {
-                SecureStorageHelper.SetAsync(Constants.FirstTimeLogin, "true");
+                SecureStorageHelper.Set(Constants.FirstTimeLogin, "true");
                 Application.Current.MainPage = new NavigationPage(new LoginWithBiometric());
             }
             else

@@ -88,9 +88,9 @@ namespace Pelrevel.Views
             if (SecureStorageHelper.GetAsBool(Constants.BiometricEnable) && SecureStorageHelper.GetAsBool(Constants.BiometricAvailable)
                 && IsOn(CoreSettings.Current.FuncSwitchBiometricOnOff))
             {
-                SecureStorageHelper.SetAsync(Constants.IsUserLoggedOut, "true");
+                SecureStorageHelper.Set(Constants.IsUserLoggedOut, "true");
                 // The fingerprint page then asks for the finger, without its offer to turn it on.
-                SecureStorageHelper.SetAsync(Constants.FirstTimeLogin, "false");
+                SecureStorageHelper.Set(Constants.FirstTimeLogin, "false");
                 App.GoToBiometricPage();
             }
             else if (LoginManager.keyCloackAuthEnabled)

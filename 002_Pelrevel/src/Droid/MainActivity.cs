@@ -308,7 +308,7 @@ namespace Pelrevel.Droid
                 {
                     // SetAsync is not awaited, so the stored flag can still be pending when the
                     // message below is handled.
-                    SecureStorageHelper.SetAsync(Constants.IsBiometricAuthenticate, "true");
+                    SecureStorageHelper.Set(Constants.IsBiometricAuthenticate, "true");
                     MessagingCenter.Send<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata, BiometricAuthType.Success);
 
                 },
@@ -316,7 +316,7 @@ namespace Pelrevel.Droid
                 {
                     // A single failed match, such as an unrecognised finger, records "false" even
                     // though the prompt stays open for another attempt.
-                    SecureStorageHelper.SetAsync(Constants.IsBiometricAuthenticate, "false");
+                    SecureStorageHelper.Set(Constants.IsBiometricAuthenticate, "false");
                     MessagingCenter.Send<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata, BiometricAuthType.Failed);
                 },
                 CanceledbyUser = () =>
@@ -344,30 +344,30 @@ namespace Pelrevel.Droid
             switch (biometricManager.CanAuthenticate(AndroidX.Biometric.BiometricManager.Authenticators.BiometricWeak))
             {
                 case AndroidX.Biometric.BiometricManager.BiometricErrorHwUnavailable:
-                    SecureStorageHelper.SetAsync(Constants.BiometricAvailable, "false");
+                    SecureStorageHelper.Set(Constants.BiometricAvailable, "false");
                     break;
                 case AndroidX.Biometric.BiometricManager.BiometricErrorNoHardware:
-                    SecureStorageHelper.SetAsync(Constants.BiometricAvailable, "false");
+                    SecureStorageHelper.Set(Constants.BiometricAvailable, "false");
                     break;
                 case AndroidX.Biometric.BiometricManager.BiometricSuccess:
-                    SecureStorageHelper.SetAsync(Constants.BiometricAvailable, "true");
-                    SecureStorageHelper.SetAsync(Constants.BiometricNonEnrolled, "false");
+                    SecureStorageHelper.Set(Constants.BiometricAvailable, "true");
+                    SecureStorageHelper.Set(Constants.BiometricNonEnrolled, "false");
                     break;
                 // Hardware is present but nothing is enrolled, so the sign-in option is also
                 // switched off.
                 case AndroidX.Biometric.BiometricManager.BiometricErrorNoneEnrolled:
-                    SecureStorageHelper.SetAsync(Constants.BiometricAvailable, "true");
-                    SecureStorageHelper.SetAsync(Constants.BiometricNonEnrolled, "true");
-                    SecureStorageHelper.SetAsync(Constants.BiometricEnable, "false");
+                    SecureStorageHelper.Set(Constants.BiometricAvailable, "true");
+                    SecureStorageHelper.Set(Constants.BiometricNonEnrolled, "true");
+                    SecureStorageHelper.Set(Constants.BiometricEnable, "false");
                     break;
                 case AndroidX.Biometric.BiometricManager.BiometricErrorUnsupported:
-                    SecureStorageHelper.SetAsync(Constants.BiometricAvailable, "false");
+                    SecureStorageHelper.Set(Constants.BiometricAvailable, "false");
                     break;
                 case AndroidX.Biometric.BiometricManager.BiometricErrorSecurityUpdateRequired:
-                    SecureStorageHelper.SetAsync(Constants.BiometricAvailable, "false");
+                    SecureStorageHelper.Set(Constants.BiometricAvailable, "false");
                     break;
                 case AndroidX.Biometric.BiometricManager.BiometricStatusUnknown:
-                    SecureStorageHelper.SetAsync(Constants.BiometricAvailable, "false");
+                    SecureStorageHelper.Set(Constants.BiometricAvailable, "false");
                     // Any other result falls through the switch and leaves the stored values
                     // unchanged.
                     break;

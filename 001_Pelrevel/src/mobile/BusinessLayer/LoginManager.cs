@@ -445,9 +445,9 @@ namespace pelrevel.mobile.BusinessLayer
                     await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Error", "Unable to get the access-token", "Ok");
                     return null;
                 }
-                SecureStorageHelper.SetAsync(Constants.KeycloakUserId, responseObject.sub.ToString());
-                SecureStorageHelper.SetAsync(Constants.KeycloakUserName, responseObject.email.ToString());
-                SecureStorageHelper.SetAsync(Constants.OfflineToken, tokenResponse?.RefreshToken);
+                SecureStorageHelper.Set(Constants.KeycloakUserId, responseObject.sub.ToString());
+                SecureStorageHelper.Set(Constants.KeycloakUserName, responseObject.email.ToString());
+                SecureStorageHelper.Set(Constants.OfflineToken, tokenResponse?.RefreshToken);
                 return tokenResponse?.AccessToken;
             }
             return null;
@@ -478,7 +478,7 @@ namespace pelrevel.mobile.BusinessLayer
                 if (refreshRes.Result.HttpStatusCode.Equals(HttpStatusCode.BadRequest))
                     return null;
                 Helper.GenerateAPILog("It is the updated token", HttpType.Response, "[redacted]", request.Address);
-                SecureStorageHelper.SetAsync(Constants.SessionExpired, "false");
+                SecureStorageHelper.Set(Constants.SessionExpired, "false");
 
                 return refreshRes.Result.AccessToken;
             }
