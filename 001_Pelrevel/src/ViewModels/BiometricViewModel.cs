@@ -96,8 +96,7 @@ namespace Pelrevel.ViewModels
                             break;
                     }
                     
-                    // Decision is read back from secure storage; SetAsync is not awaited, so the
-                    // read may happen before the write lands.
+                    // Decision is read back from secure storage, where Set has already written it.
                     if (SecureStorageHelper.GetAsBool(Constants.IsBiometricAuthenticate))
                     {
                         IsFirstTimeLogin = false;

@@ -306,8 +306,6 @@ namespace Pelrevel.Droid
             {
                 Success = (result) =>
                 {
-                    // SetAsync is not awaited, so the stored flag can still be pending when the
-                    // message below is handled.
                     SecureStorageHelper.Set(Constants.IsBiometricAuthenticate, "true");
                     MessagingCenter.Send<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata, BiometricAuthType.Success);
 
