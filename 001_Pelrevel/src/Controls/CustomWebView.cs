@@ -20,7 +20,7 @@ namespace Pelrevel.Controls
         private void CustomWebView_Navigating(object sender, WebNavigatingEventArgs e)
         {
             // With no command bound, the event is ignored.
-            ((System.Windows.Input.ICommand)GetValue(NavigatingCommandProperty))?.Execute(e);
+            NavigatingCommand?.Execute(e);
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace Pelrevel.Controls
         /// </summary>
         private void CustomWebView_Navigated(object sender, WebNavigatedEventArgs e)
         {
-            ((System.Windows.Input.ICommand)GetValue(NavigatedCommandProperty))?.Execute(e);
+            NavigatedCommand?.Execute(e);
         }
         
         public static readonly BindableProperty NavigatingCommandProperty
@@ -38,14 +38,14 @@ namespace Pelrevel.Controls
             = BindableProperty
                 .Create(nameof(NavigatedCommand), typeof(System.Windows.Input.ICommand), typeof(CustomWebView), (object)null);
 
-        public Command<WebNavigatingEventArgs> NavigatingCommand
+        public System.Windows.Input.ICommand NavigatingCommand
         {
-            get { return (Command<WebNavigatingEventArgs>)GetValue(NavigatingCommandProperty); }
+            get { return (System.Windows.Input.ICommand)GetValue(NavigatingCommandProperty); }
             set { SetValue(NavigatingCommandProperty, value); }
         }
-        public Command<WebNavigatedEventArgs> NavigatedCommand
+        public System.Windows.Input.ICommand NavigatedCommand
         {
-            get { return (Command<WebNavigatedEventArgs>)GetValue(NavigatedCommandProperty); }
+            get { return (System.Windows.Input.ICommand)GetValue(NavigatedCommandProperty); }
             set { SetValue(NavigatedCommandProperty, value); }
         }
     }

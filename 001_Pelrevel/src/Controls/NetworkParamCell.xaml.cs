@@ -97,7 +97,7 @@ namespace Pelrevel.Controls
                 {
                     foreach (var item in action.ReferenceDataTypeList)
                     {
-                        if (!(Constants.SwitchUIControlEnablingKeys?.Split(',').Where(x => string.Equals(x.Trim(), item.Value.Trim(), StringComparison.OrdinalIgnoreCase)).Count() > 0))
+                        if (!KeyCheck(item.Value))
                         {
                             action.CurrentValue = item.Value;
                         }

@@ -117,7 +117,6 @@ namespace Pelrevel.ViewModels
             #region Error Messages
             catch (ApiCallFailedException ex)
             {
-                IsBusy = false;
                 if (LoginManager.isBadRequest(ex))
                 {
                     // Result code 478 shows the "similar access number" error and 479 shows the
@@ -165,7 +164,6 @@ namespace Pelrevel.ViewModels
                 IsBoosterListVisible = true;
                 IsBoosterContentVisible = true;
 
-                IsBusy = false;
                 // A prepaid giftee sees top-up products. Any other giftee sees booster products
                 // with a custom amount popup title.
                 if (_gifteeService.Prepaid)

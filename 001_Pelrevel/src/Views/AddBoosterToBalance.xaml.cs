@@ -57,12 +57,10 @@ namespace Pelrevel.Views {
         }
 
         protected override void OnDisappearing(){
+            base.OnDisappearing();
             // Once the Done button is showing, disappearing also pops this page if it is still on the stack.
             if(_model.IsBackVisible && Navigation.NavigationStack.Contains(this)) {
-                base.OnDisappearing();
                 Navigation.PopAsync();
-            } else {
-                base.OnDisappearing();
             }
         }
     }

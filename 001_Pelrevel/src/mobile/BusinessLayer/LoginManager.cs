@@ -73,7 +73,7 @@ namespace pelrevel.mobile.BusinessLayer
                 }
                 else
                 {
-                    return new LoginResult { LockOutSeconds = authServices?.LockOutSeconds ?? 0, StatusCode = ((authServices?.LockOutSeconds ?? 0) > 0) ? 461 : 462, Username = username };
+                    return new LoginResult { LockOutSeconds = authServices?.LockOutSeconds ?? 0, StatusCode = (authServices?.LockOutSeconds > 0) ? 461 : 462, Username = username };
                 }
             }
             catch (ApiCallFailedException ex)
