@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -7,6 +8,8 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json.Linq;
+using Pelrevel.Headless;
 using pelrevel.mobile.BusinessLayer;
 using SelfServicePCL.DataLayer;
 using Xunit;
@@ -53,6 +56,20 @@ namespace Pelrevel.Tests
             Environment.SetEnvironmentVariable("PELREVEL_BASE_SERVER_URL", url);
             Environment.SetEnvironmentVariable("PELREVEL_SELF_SERVICE_URL", url);
             Environment.SetEnvironmentVariable("PELREVEL_KEYCLOAK_BASE_URL", url + "/auth/realms/CERPROD_SELF/protocol/openid-connect");
+        }
+
+        protected static int ServerPort => new Uri(Environment.GetEnvironmentVariable("PELREVEL_BASE_SERVER_URL")).Port;
+
+        /// <summary>Restarts the server on its port from the seed as <paramref name="change"/> leaves it.</summary>
+        protected void RestartServer(Action<JObject> change = null)
+        {
+            var seed = JObject.Parse(new StreamReader(typeof(Selfcare.SelfcareServer).Assembly.GetManifestResourceStream("seed.json")).ReadToEnd());
+            change?.Invoke(seed);
+            var file = Path.Combine(DeviceServices.DataFolder, "seed.json");
+            File.WriteAllText(file, seed.ToString());
+            int port = ServerPort;
+            StopServer();
+            StartServer(port: port, seed: file);
         }
 
         protected void StopServer()

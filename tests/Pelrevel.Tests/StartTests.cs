@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using pelrevel.mobile.BusinessLayer;
@@ -12,20 +13,6 @@ namespace Pelrevel.Tests
     /// <summary>The app's start as a user meets it: sign-in, stored login, fingerprint, update page, sign-out, menu.</summary>
     public class StartTests : AppFixture
     {
-        private static int ServerPort => new Uri(Environment.GetEnvironmentVariable("PELREVEL_BASE_SERVER_URL")).Port;
-
-        /// <summary>Restarts the server on its port from the seed as <paramref name="change"/> leaves it.</summary>
-        private void RestartServer(Action<JObject> change = null)
-        {
-            var seed = JObject.Parse(new StreamReader(typeof(Selfcare.SelfcareServer).Assembly.GetManifestResourceStream("seed.json")).ReadToEnd());
-            change?.Invoke(seed);
-            var file = Path.Combine(DeviceServices.DataFolder, "seed.json");
-            File.WriteAllText(file, seed.ToString());
-            int port = ServerPort;
-            StopServer();
-            StartServer(port: port, seed: file);
-        }
-
         [Fact]
         public void AWrongPasswordStaysOnTheFormAndAServerThatDoesNotAnswerOffersRetry()
         {
@@ -117,7 +104,14 @@ namespace Pelrevel.Tests
         {
             Open();
             Do("tap Log in", "signin " + Aoife + " " + AoifePassword);
-            Assert.Contains("tabs:", Do("tap Allow", "answer matched"));
+            // A second try after a cancelled one opens the home page once.
+            int homes = 0;
+            PropertyChangedEventHandler counted = (s, e) => homes += e.PropertyName == "MainPage" ? 1 : 0;
+            Do("tap Allow", "answer cancel", "tap Allow");
+            Application.Current.PropertyChanged += counted;
+            Assert.Contains("tabs:", Do("answer matched"));
+            Application.Current.PropertyChanged -= counted;
+            Assert.Equal(1, homes);
 
             var prompt = Do("menu", "tap Log out");
             Assert.Contains("Touch the fingerprint sensor", prompt);

@@ -72,7 +72,8 @@ namespace Pelrevel.ViewModels
         {
             DependencyService.Get<IBiometricAuthentication>().Authenticate(AppResources.BiometricPromptEnableTitle, AppResources.BiometricPromptEnableDesc, AppResources.BiometricCancel);
             // The prompt result arrives by message; the handler stays subscribed after failure or
-            // cancel, so each new call adds another subscription.
+            // cancel, so it is replaced here and another try does not add a second one.
+            MessagingCenter.Unsubscribe<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata);
             MessagingCenter.Subscribe<object, BiometricAuthType>(this, Constants.BiometricAuthPassdata, async (sender1, args) =>
             {
 
