@@ -35,6 +35,12 @@ namespace Pelrevel.Tests
             var services = Do("back", "tap Services", "tap Package details");
             Assert.Contains("toast: Package details could not be found.", services);
             Assert.Contains("[Services]", services);
+
+            // A group that lists an optional product before its primary one still lists the primary one.
+            Do("menu", "tap Log out");
+            RestartServer(seed => seed["customers"][0]["packages"]["400100"]["topLevelItems"][0]["compGroupsForProducts"][0]["products"][0]["primaryService"] = false);
+            SignIn();
+            Assert.Matches("Core services[\\s\\S]*Fibre 500[\\s\\S]*Mobile Unlimited Talk", Do("tap GSM"));
         }
 
         [Fact]

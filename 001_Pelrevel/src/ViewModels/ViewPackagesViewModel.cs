@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading.Tasks;
 using pelrevel.mobile;
 using pelrevel.mobile.BusinessLayer;
@@ -126,6 +127,8 @@ namespace Pelrevel.ViewModels
         public async Task FetchAllData()
         {
             IsBusy = true;
+            // The service's flags and buttons are worked out again from this fetch.
+            IsServiceReccurringPrepaid = IsServiceActive = IsActiveServiceButtonsVisible = IsActiveNonRenewingServiceButtonsVisible = false;
             // Clearing Items1 first means the bound list shows empty while the fetch runs, not
             // stale rows.
             Items1 = null;
@@ -252,20 +255,21 @@ namespace Pelrevel.ViewModels
             decimal? sum = 0;
             bool isReccurringPrepaidYn = false;
             int tariffPeriod = 0;
-            // Primary services are emitted first, in order; the first non-primary product adds one
-            // group summary and stops this loop, leaving the remaining non-primaries to the second
-            // loop.
+            bool groupSummaryAdded = false;
+            // Primary services are emitted in order; the first non-primary product adds the one
+            // group summary, and the non-primaries themselves are left to the second loop.
             for (int i = 0; i < productDetailItem.Count; i++)
             {
                 if (productDetailItem[i].primaryService)
                 {
-                    var services = BusinessManager.GetAllServices();
+                    // Once a primary product of this group has found the recurring prepaid
+                    // services, a further primary product does not add them again.
+                    var services = isReccurringPrepaidYn ? new List<ServiceItem>() : BusinessManager.GetAllServices();
 
                     foreach (var item in services)
                     {
                         // Services are matched on PackageEquipUid against the uid this page was
-                        // opened with, so every primary product in the tree picks up the same
-                        // services.
+                        // opened with.
                         if (item.PackageEquipUid == _packageOrServiceUid)
                         {
                             var service = item;
@@ -319,16 +323,14 @@ namespace Pelrevel.ViewModels
 
                     if (isReccurringPrepaidYn)
                     {
-                        // Every package header already added, including headers of earlier
-                        // packages, gets the renewal charge and has its rental charge hidden.
-                        foreach (var item in items)
+                        // The header of the package being walked, the last one added, gets the
+                        // renewal charge and has its rental charge hidden.
+                        var header = items.OfType<PackageHeaderForPackageDetailsViewModel>().LastOrDefault();
+                        if (header != null)
                         {
-                            if (item is PackageHeaderForPackageDetailsViewModel)
-                            {
-                                (item as PackageHeaderForPackageDetailsViewModel).RenewalCharge = string.Format(AppResources.RenewalCharge, Helper.GetFormattedRentalCharge((double)sum.Value, tariffPeriod, false));
-                                (item as PackageHeaderForPackageDetailsViewModel).IsRenewalChargeVisible = true;
-                                (item as PackageHeaderForPackageDetailsViewModel).IsRecurringChargeVisible = false;
-                            }
+                            header.RenewalCharge = string.Format(AppResources.RenewalCharge, Helper.GetFormattedRentalCharge((double)sum.Value, tariffPeriod, false));
+                            header.IsRenewalChargeVisible = true;
+                            header.IsRecurringChargeVisible = false;
                         }
                     }
 
@@ -343,10 +345,10 @@ namespace Pelrevel.ViewModels
                         AddProductsToTree(productDetailItem[i].compGroupsForLinkedProducts[j], levelInHierarchy, items);
                     }
                 }
-                else if (!productDetailItem[i].primaryService)
+                else if (!productDetailItem[i].primaryService && !groupSummaryAdded)
                 {
                     items.Add(new DetailsForComponentGroupInPackageViewModel(componentGroup, levelInHierarchy, false, false));
-                    break;
+                    groupSummaryAdded = true;
                 }
             }
             // Non-primary equipped products are listed after all primary ones, each followed by
