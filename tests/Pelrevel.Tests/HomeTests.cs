@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Pelrevel.Tests
@@ -34,6 +35,27 @@ namespace Pelrevel.Tests
             Do("menu", "tap Log out", "tap Log in", "signin " + Aoife + " " + AoifePassword, "tap Skip");
             services = Do("tap Services", "scroll", "scroll");
             foreach (var service in new[] { "Home phone", "Family mobile", "Aoife's mobile", "Home broadband" })
+                Assert.Contains(service, services);
+
+            // Past five services the next ones come in below them as the list scrolls.
+            Do("menu", "tap Log out");
+            RestartServer(seed =>
+            {
+                var list = (JArray)seed["customers"][0]["services"];
+                for (int i = 2; i <= 4; i++)
+                {
+                    var copy = list[1].DeepClone();
+                    copy["identifier"] = "Home phone " + i;
+                    copy["equipUid"] = 500110 + i;
+                    copy["accessNo"] = "01555000" + i;
+                    copy["id"] = "SVC-50011" + i;
+                    list.Add(copy);
+                }
+            });
+            SignIn();
+            Assert.DoesNotContain("Home phone 4", Do("tap Services"));
+            services = Do("scroll", "scroll", "scroll", "scroll");
+            foreach (var service in new[] { "Aoife's mobile", "Home broadband", "Family mobile", "Home phone 2", "Home phone 3", "Home phone 4" })
                 Assert.Contains(service, services);
         }
     }

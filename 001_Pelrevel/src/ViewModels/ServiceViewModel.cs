@@ -310,7 +310,7 @@ namespace Pelrevel.ViewModels
 					Constants.offset = Constants.offset + Constants.limit;
 				}
 
-				// With 10 services, offset 0 and limit 5, the else branch takes GetRange(0, 10).
+				// With 10 services, offset 0 and limit 5, the else branch takes GetRange(0, 5).
 				// Once LoadServices raises count to 1, offset becomes 5 and the range is
 				// GetRange(5, 5).
 				if (Constants.offset < allServices.Count)
@@ -326,12 +326,12 @@ namespace Pelrevel.ViewModels
 						{
 							Constants.limit = allServices.Count;
 						}
-						FirstLoadingServices = allServices.GetRange(Constants.offset, allServices.Count - Constants.offset).ToList();
+						FirstLoadingServices = allServices.GetRange(Constants.offset, Constants.limit).ToList();
 					}
 
 
-					// Replaced, not appended, so only the current range is rendered.
-					if (AllLoadingServices.Count != 0)
+					// A first range replaces the list and a further one is appended to it.
+					if (Constants.count == 0)
 						AllLoadingServices.Clear();
 					AllLoadingServices.AddRange(FirstLoadingServices);
 					//Sort by package UID in ascending order
