@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -39,6 +42,25 @@ namespace Pelrevel.Tests
                 BusinessManager.GetAllServices().First(s => s.AccessNo == accessNo)));
             Screen.Settle();
             return Screen.Show();
+        }
+
+        /// <summary>
+        /// Pulls the page down to refresh and answers whether the list that the view model's <paramref name="property"/>
+        /// gives changed, on the UI thread only.
+        /// </summary>
+        private bool RefreshesOnTheUiThread(string property, Func<object, INotifyCollectionChanged> list)
+        {
+            var watched = list(HeadlessPlatform.Ui.Get(() =>
+            {
+                var viewModel = HeadlessWindow.Chain(HeadlessWindow.TopPage()).Last().BindingContext;
+                return viewModel.GetType().GetProperty(property).GetValue(viewModel);
+            }));
+            var onUi = new List<bool>();
+            NotifyCollectionChangedEventHandler changed = (s, e) => { lock (onUi) onUi.Add(HeadlessPlatform.Ui.IsUiThread); };
+            watched.CollectionChanged += changed;
+            Do("refresh");
+            watched.CollectionChanged -= changed;
+            return onUi.Count > 0 && onUi.All(ui => ui);
         }
 
         /// <summary>Whether the view with this AutomationId on the page shown takes touches.</summary>
@@ -157,6 +179,8 @@ namespace Pelrevel.Tests
             var issues = Push(() => new IssuesPage());
             Assert.Contains("My June bill shows a premium SMS charge", issues);
             Assert.DoesNotContain("Broadband drops every evening.", issues);
+            Assert.True(RefreshesOnTheUiThread("TabbedFrame", tabs => ((ObservableCollection<TabbedFrameItem>)tabs)[0].Items));
+            Assert.Contains("My June bill shows a premium SMS charge", Do("show"));
             Do("tap Closed");
             Assert.True(Screen.WaitFor("Broadband drops every evening."));
             Assert.Contains("[Reopen issue]", Do("show"));
@@ -196,6 +220,7 @@ namespace Pelrevel.Tests
             Assert.Contains("Your reply has been sent.", chat);
             Assert.Contains("Aoife Byrne | 0 seconds ago", chat);
             Assert.Contains("It is still on my bill.", chat);
+            Assert.True(RefreshesOnTheUiThread("Replies", replies => (INotifyCollectionChanged)replies));
 
             Do("back", "tap Closed");
             Screen.WaitFor("[Reopen issue]");

@@ -269,16 +269,13 @@ namespace Pelrevel.ViewModels
             get
             {
                 //executed whenever the user pulls down to refresh
-                return new Command(() =>
+                return new Command(async () =>
                 {
                     IsRefreshing = true;
-                    // The refresh runs off the UI thread, so IsRefreshing is cleared only after
-                    // RefreshIssue finishes, and the spinner stays up for the whole fetch.
-                    Task.Run(async () =>
-                    {
-                        await RefreshIssue();
-                        IsRefreshing = false;
-                    });
+                    // The refresh runs on the UI thread, as it rebuilds the bound replies; the
+                    // spinner stays up until RefreshIssue finishes.
+                    await RefreshIssue();
+                    IsRefreshing = false;
                 });
             }
         }

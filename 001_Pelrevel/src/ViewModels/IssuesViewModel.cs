@@ -126,16 +126,11 @@ namespace Pelrevel.ViewModels
             }
         }
         //--------------------------commands----------------------
-        public ICommand RefreshCommand => new Command(() =>
+        public ICommand RefreshCommand => new Command(async () =>
         {
             IsRefreshing = true;
-            Task.Run(async () =>
-            {
-
-                await RefreshData();
-                IsRefreshing = false;
-            });
-
+            await RefreshData();
+            IsRefreshing = false;
         });
         public ICommand RaiseIssueCommand { get; set; }
         //-------------constructors----------------//
