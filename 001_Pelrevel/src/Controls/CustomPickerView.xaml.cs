@@ -122,8 +122,8 @@ namespace Pelrevel.Controls
             System.Object sender,
             System.EventArgs e)
         {
-            this.customPicker.Focus();
             this.customPicker.IsEnabled = true;
+            this.customPicker.Focus();
         }
     }
 }
