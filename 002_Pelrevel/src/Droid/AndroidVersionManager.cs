@@ -19,7 +19,8 @@ namespace Pelrevel.Droid
         {
             Context context = Application.Context;
             PackageInfo packageInfo = context.PackageManager.GetPackageInfo(context.PackageName, 0);
-            return packageInfo.VersionName + " (" + packageInfo.LongVersionCode.ToString() + ")";
+            // LongVersionCode is there from API 28; older devices have only VersionCode.
+            return packageInfo.VersionName + " (" + ((int)Build.VERSION.SdkInt >= 28 ? packageInfo.LongVersionCode : packageInfo.VersionCode).ToString() + ")";
         }
 
         public string GetVersionName()

@@ -60,7 +60,7 @@ namespace pelrevel.mobile.droid
             var secretKeyEntry = (KeyStore.SecretKeyEntry)KeyStore.GetEntry(KEY_NAME, null);
             var cipher = Cipher.GetInstance(AES_MODE);
             cipher.Init(CipherMode.EncryptMode, secretKeyEntry.SecretKey, new GCMParameterSpec(128, Encoding.UTF8.GetBytes(FIXED_IV)));
-            var encryptedBytes = cipher.DoFinal(Encoding.ASCII.GetBytes(cipherText));
+            var encryptedBytes = cipher.DoFinal(Encoding.UTF8.GetBytes(cipherText));
 
             return Convert.ToBase64String(encryptedBytes);
         }
@@ -75,7 +75,7 @@ namespace pelrevel.mobile.droid
             var cipher = Cipher.GetInstance(AES_MODE);
             cipher.Init(CipherMode.DecryptMode, secretKeyEntry.SecretKey, new GCMParameterSpec(128, Encoding.UTF8.GetBytes(FIXED_IV)));
             var encryptedBytes = cipher.DoFinal(Convert.FromBase64String(encryptedString));
-            var originalText = Encoding.ASCII.GetString(encryptedBytes);
+            var originalText = Encoding.UTF8.GetString(encryptedBytes);
 
             return originalText;
         }

@@ -148,7 +148,7 @@ namespace pelrevel.mobile.droid
         {
             var cipher = Cipher.GetInstance(AES_MODE, BC_CIPHER_PROVIDER);
             cipher.Init(CipherMode.EncryptMode, GetSecretKey());
-            var encrypted = cipher.DoFinal(Encoding.ASCII.GetBytes(input));
+            var encrypted = cipher.DoFinal(Encoding.UTF8.GetBytes(input));
             var Base64EncodedEncrypted = Convert.ToBase64String(encrypted);
             return Base64EncodedEncrypted;
         }
@@ -163,7 +163,7 @@ namespace pelrevel.mobile.droid
             cipher.Init(CipherMode.DecryptMode, GetSecretKey());
             var sourceBytes = Convert.FromBase64String(encrypted);
             var text = cipher.DoFinal(sourceBytes);
-            return System.Text.Encoding.ASCII.GetString(text);
+            return System.Text.Encoding.UTF8.GetString(text);
         }
     }
 }

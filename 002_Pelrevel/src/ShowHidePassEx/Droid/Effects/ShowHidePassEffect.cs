@@ -51,8 +51,8 @@ namespace ShowHidePassEx.Droid.Effects
             if (v is EditText && e.Action == MotionEventActions.Up)
             {
                 EditText editText = (EditText)v;
-                // Check rawX is greater then Intrinsic bound of password toggle icon or not
-                if (e.RawX >= (editText.Right - editText.GetCompoundDrawables()[2].Bounds.Width()))
+                // Check the touch, in the entry's own coordinates, is on the password toggle icon at its right end
+                if (e.GetX() >= (editText.Width - editText.GetCompoundDrawables()[2].Bounds.Width()))
                 {
                     // Check Current Transformation Method is PasswordTransformationMethod or not
                     if (editText.TransformationMethod == null)
