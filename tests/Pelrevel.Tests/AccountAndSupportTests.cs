@@ -224,7 +224,9 @@ namespace Pelrevel.Tests
 
             Do("back", "tap Closed");
             Screen.WaitFor("[Reopen issue]");
-            chat = Do("tap Reopen issue", "type Comments = It drops again.", "tap Reopen issue", "tap Confirm");
+            // A closed issue is refreshed as it stands.
+            Assert.DoesNotContain("offline", Do("tap Reopen issue", "refresh"));
+            chat = Do("type Comments = It drops again.", "tap Reopen issue", "tap Confirm");
             Assert.Contains("Your issue has been reopened.", chat);
             Assert.Contains("It drops again.", chat);
             Assert.Contains("[Reply]", chat);

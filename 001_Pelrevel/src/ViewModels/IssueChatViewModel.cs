@@ -521,8 +521,9 @@ namespace Pelrevel.ViewModels
         /// <returns></returns>
         private async Task RefreshIssue()
         {
-            // A reply or a reopen leaves the issue open, so it is looked up among the open ones.
-            var issueResult = BusinessManager.GetIssues(true, null, Issue.Id);
+            // A reply or a reopen leaves the issue open, so it is looked up among the open ones
+            // first; a closed issue that is refreshed is found among the closed ones.
+            var issueResult = BusinessManager.GetIssues(true, null, Issue.Id) ?? BusinessManager.GetIssues(false, null, Issue.Id);
             // A null result is treated as being offline, and the issue on screen is left
             // unchanged.
             if (issueResult == null)
