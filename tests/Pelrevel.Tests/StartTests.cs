@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using Newtonsoft.Json.Linq;
 using pelrevel.mobile.BusinessLayer;
 using Pelrevel.Headless;
 using Pelrevel.Views;
