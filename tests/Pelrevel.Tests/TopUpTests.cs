@@ -34,9 +34,10 @@ namespace Pelrevel.Tests
             Assert.Contains("Your credit balance is not enough for this payment.", booster);
             Assert.Contains("[Confirm] (disabled)", booster);
             Assert.DoesNotContain("Card: ****4242", booster);
-            var overview = Do("tap Add to my bill", "tap Confirm");
-            Assert.Contains("toast: Your booster has been added.", overview);
-            Assert.Contains("[Overview]", overview);
+            // The booster is sent on a worker thread: the toast and the way back come once it is through.
+            Do("tap Add to my bill", "tap Confirm");
+            Assert.True(Screen.WaitFor("toast: Your booster has been added."));
+            Assert.True(Screen.WaitFor("[Overview]"));
             Assert.Matches(@"Outstanding amount\s+€96.40", Do("refresh"));
         }
 
@@ -44,9 +45,9 @@ namespace Pelrevel.Tests
         public void TopUpOfThePrepaidLineGoesOnTheBill()
         {
             SignIn();
-            var services = Do("tap Services", "tap Add top-up", "tap €10 Top-up", "tap Add to my bill", "tap Confirm");
-            Assert.Contains("toast: Your top-up has been added.", services);
-            Assert.Contains("Credit | €16.20 left", services);
+            Do("tap Services", "tap Add top-up", "tap €10 Top-up", "tap Add to my bill", "tap Confirm");
+            Assert.True(Screen.WaitFor("toast: Your top-up has been added."));
+            Assert.True(Screen.WaitFor("Credit | €16.20 left"));
         }
 
         [Fact]
